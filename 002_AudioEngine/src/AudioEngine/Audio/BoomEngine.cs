@@ -1,0 +1,88 @@
+using AudioEngine.Audio.Interfaces;
+using System.Runtime.InteropServices;
+
+namespace AudioEngine.Audio;
+
+/// <summary>
+/// Cdecl entry points into the native BoomEngine.dll.
+/// </summary>
+public static class BoomEngine
+{
+    /// <summary>
+    /// The int is the native status; check it before using the session.
+    /// </summary>
+    [DllImport("BoomEngine.dll", EntryPoint = "CreateSession", CallingConvention = CallingConvention.Cdecl)]
+    public static extern int CreateSession(
+        [MarshalAs(UnmanagedType.LPWStr)] string inputDeviceId,
+        [MarshalAs(UnmanagedType.LPWStr)] string outputDeviceId,
+        out IBoomSession interfacePointer);
+
+    /// <summary>
+    /// The caller allocates gains. A float array is pinned, so native writes show up in it, and it
+    /// must be long enough for the preset's bands.
+    /// </summary>
+    [DllImport("BoomEngine.dll", EntryPoint = "GetEqualizerPresetGains", CallingConvention = CallingConvention.Cdecl)]
+    public static extern void GetEqualizerPresetGains(
+        EqualizerType eqType,
+        int preset,
+        float[] gains);
+
+    [DllImport("BoomEngine.dll", EntryPoint = "CreateAudioProcessor", CallingConvention = CallingConvention.Cdecl)]
+    public static extern int CreateAudioProcessor([MarshalAs(UnmanagedType.IUnknown)] out IAudioProcessor interfacePointer);
+}
+
+public enum EqualizerType
+{
+    Basic,
+    Advanced
+}
+
+/// <summary>
+/// Cast to int for SetOutputDeviceType, so member order fixes the native numbers.
+/// </summary>
+public enum OutputDeviceType
+{
+    BuiltInSpeakers,
+    OverEarHeadphone,
+    InCanalEarphone,
+    InEarEarphone,
+    BluetoothHeadphone,
+    ExternalSpeakers,
+    SurfaceHeadphone
+}
+
+public enum Effect
+{
+    None,
+    SurroundSound,
+    Ambience,
+    Fidelity,
+    DRC,
+    Spatial,
+    PitchShift,
+    SpatialSurround
+}
+
+public enum SurroundSpeaker
+{
+    FrontLeft,
+    FrontRight,
+    RearLeft,
+    RearRight,
+    Tweeter,
+    Woofer
+}
+
+/// <summary>
+/// Same names carry different numbers than in SurroundSpeaker, for example Woofer is 3 here and 5
+/// there.
+/// </summary>
+public enum SpatialSurroundSpeaker
+{
+    FrontLeft,
+    FrontRight,
+    CenterTop,
+    Woofer,
+    RearLeft,
+    RearRight
+}

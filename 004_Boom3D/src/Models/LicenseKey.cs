@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+
+namespace Boom3D.Models
+{
+    public class LicenseKey
+    {
+        [JsonProperty("Keys")]
+        public string Keys { get; set; }
+    }
+}
