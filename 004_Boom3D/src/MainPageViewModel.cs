@@ -18,7 +18,6 @@ using Boom3D.Views;
 using Foundation.Core;
 using Logger;
 using Logger.Analytics;
-using Microsoft.Toolkit.Mvvm;
 using Windows.Graphics.Display;
 using MediaDevice = AudioEngine.Audio.AudioDevice;
 using Boom3D.Views.OnBoardViews;

@@ -1,5 +1,4 @@
 using Loc;
-using Microsoft.Xaml.Behaviors.Core;
 using System;
 using System.Windows;
 using System.Windows.Controls;

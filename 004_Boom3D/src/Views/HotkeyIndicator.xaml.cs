@@ -1,6 +1,5 @@
 using Foundation.Core;
 using Loc;
-using Microsoft.Xaml.Behaviors.Media;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
