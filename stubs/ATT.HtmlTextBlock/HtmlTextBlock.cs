@@ -18,7 +18,7 @@ namespace AqiTechTips
         public static readonly DependencyProperty HtmlProperty = DependencyProperty.Register(nameof(Html), typeof(string), typeof(HtmlTextBlock),
             new PropertyMetadata(null, OnHtmlChanged));
 
-        private static readonly Regex Tag = new Regex(@"<\s*(/?)\s*([a-zA-Z]+)([^>]*)>", RegexOptions.Compiled);
+        private static readonly Regex TagPattern = new Regex(@"<\s*(/?)\s*([a-zA-Z]+)([^>]*)>", RegexOptions.Compiled);
         private static readonly Regex Href = new Regex(@"href\s*=\s*(?:""([^""]*)""|'([^']*)'|([^\s>]+))", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
         public string Html
@@ -74,7 +74,7 @@ namespace AqiTechTips
                 }
             }
 
-            foreach (Match match in Tag.Matches(html))
+            foreach (Match match in TagPattern.Matches(html))
             {
                 AddText(html.Substring(position, match.Index - position));
                 position = match.Index + match.Length;
