@@ -46,3 +46,16 @@ interface IPolicyConfigVista
 };
 
 #endregion
+
+#region COM Classes
+
+/// <summary>
+/// The Windows audio policy config object; CPolicyConfigVistaClient casts it to IPolicyConfigVista.
+/// </summary>
+[ComImport]
+[Guid("294935CE-F637-4E7C-A41B-AB255460B862")]
+class _CPolicyConfigVistaClient
+{
+}
+
+#endregion
