@@ -38,17 +38,20 @@ public enum EqualizerType
 }
 
 /// <summary>
-/// Cast to int for SetOutputDeviceType, so member order fixes the native numbers.
+/// Cast to int for SetOutputDeviceType, so member order fixes the native numbers. The settings'
+/// OutputDeviceTypeIndex is cast to this type, so the order also follows the device type list.
 /// </summary>
-public enum OutputDeviceType
+public enum PlaybackDeviceType
 {
     BuiltInSpeakers,
-    OverEarHeadphone,
-    InCanalEarphone,
-    InEarEarphone,
+    OverEarHeadphones,
+    InCanalEarphones,
+    InEarEarphones,
     BluetoothHeadphone,
     ExternalSpeakers,
-    SurfaceHeadphone
+    SurfaceHeadphone,
+    BuiltinSpeakers = BuiltInSpeakers,
+    Speaker = BuiltInSpeakers
 }
 
 public enum Effect
@@ -60,7 +63,19 @@ public enum Effect
     DRC,
     Spatial,
     PitchShift,
-    SpatialSurround
+    SpatialSurround,
+    /// <summary>
+    /// Not an engine effect: stands for every effect where a caller means all of them.
+    /// </summary>
+    All,
+    Surround3D = SurroundSound,
+    T3DSurround = SurroundSound,
+    /// <summary>
+    /// The demo effect of the intro, heard with the six surround speakers.
+    /// </summary>
+    Music = SurroundSound,
+    NightMode = DRC,
+    Pitch = PitchShift
 }
 
 public enum SurroundSpeaker
