@@ -5,6 +5,7 @@ using CommunityToolkit.Mvvm.Input;
 using Foundation.Core;
 using Loc;
 using NAudio.CoreAudioApi;
+using AudioSessionManager = AudioEngine.Audio.AudioSessionManager;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -28,6 +28,7 @@ namespace Boom3D
             binder.Bind<IUpdateChecker, UpdateChecker>(true);
             binder.Bind<IUpdateManager, UpdateManager>(true);
             binder.Bind<IFeedbackManager, FeedbackManager>(true);
+            binder.Bind<IDeviceBalanceManager, DeviceBalanceManager>(true);
 
             // Concrete types registered without an interface are resolved by their class.
             binder.BindSingleton<HotKeyManager>();

@@ -1,6 +1,6 @@
 using AudioEngine;
 using AudioEngine.Audio;
-using Boom3D.Audio;
+using Audio;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using JalnoZa.Logger;

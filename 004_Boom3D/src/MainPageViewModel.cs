@@ -20,7 +20,6 @@ using Logger;
 using Logger.Analytics;
 using Microsoft.Toolkit.Mvvm;
 using Windows.Graphics.Display;
-using MediaDevice = AudioEngine.Audio.AudioDevice;
 using Boom3D.Views.OnBoardViews;
 using Loc;
 using Windows.Media.Playback;

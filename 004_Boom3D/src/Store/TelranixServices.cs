@@ -1,4 +1,3 @@
-using Boom3D.CoreAudio.Common;
 using Foundation.Core.Services;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Boom3D.CoreAudio.Common;
 using Boom3D.Helpers;
 using Boom3D.Models;
 using Facebook;

@@ -1,4 +1,3 @@
-using Boom3D.Audio;
 using System;
 using System.Windows;
 using System.Windows.Input;
