@@ -12,7 +12,7 @@ using JalnoZa.Logger;
 
 namespace Boom3D
 {
-    public partial class ViewModelBase : ObservableObject
+    public partial class ViewModelBase : NotifyPropertyChanged
     {
         protected IAnalytics analytics;
 

@@ -8,7 +8,6 @@ using Foundation.Api;
 using Foundation.Core;
 using JalnoZa.Logger;
 using Boom3D.Helpers;
-using ServiceProvider = Boom3D.Helpers.ServiceProvider;
 
 namespace Boom3D.Views
 {

@@ -4,7 +4,6 @@ using Boom3D.Helpers;
 using Foundation.Core;
 using Boom3D.Controls;
 using JalnoZa.Logger;
-using ServiceProvider = Boom3D.Helpers.ServiceProvider;
 using System.Windows.Input;
 using Boom3D.Pages;
 

@@ -11,7 +11,6 @@ using JalnoZa.Logger;
 using Windows.Media.Capture;
 using Boom3D.Controls;
 using AudioEngine.Audio;
-using ServiceProvider = Boom3D.Helpers.ServiceProvider;
 using System.Collections.Generic;
 using System.Windows.Media.Animation;
 using Windows.Devices.Enumeration;

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using Boom3D.Helpers;
 using Foundation.Core;
 using JalnoZa.Logger;
-using ServiceProvider = Boom3D.Helpers.ServiceProvider;
 using Boom3D.Pages;
 
 namespace Boom3D.Views.OnBoardViews
