@@ -14,7 +14,7 @@ namespace Boom3D.Helpers
     /// </summary>
     public static class ServiceProvider
     {
-        private static IUnityContainer _container = new UnityContainer();
+        private static IUnityContainer _container = CreateContainer();
         private static readonly List<IModule> _modules = new List<IModule>();
 
         /// <summary>
@@ -43,7 +43,17 @@ namespace Boom3D.Helpers
             }
             _modules.Clear();
             _container.Dispose();
-            _container = new UnityContainer();
+            _container = CreateContainer();
+        }
+
+        /// <summary>
+        /// Settings is served as Settings.Default, so both names give the one instance.
+        /// </summary>
+        private static IUnityContainer CreateContainer()
+        {
+            var container = new UnityContainer();
+            container.RegisterFactory<Settings>(_ => Settings.Default);
+            return container;
         }
 
         private sealed class Binder : IBinder
@@ -67,7 +77,14 @@ namespace Boom3D.Helpers
                 }
             }
 
-            public void BindSingleton<T>() => _container.RegisterSingleton<T>();
+            public void BindSingleton<T>()
+            {
+                // Settings is already registered by CreateContainer.
+                if (!_container.IsRegistered<T>())
+                {
+                    _container.RegisterSingleton<T>();
+                }
+            }
 
             public void BindToSelf<T>() => _container.RegisterType<T>();
         }
