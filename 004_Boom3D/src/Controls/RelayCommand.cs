@@ -1,3 +1,5 @@
+// Callers in every Boom3D namespace name RelayCommand unqualified, some beside CommunityToolkit's.
+global using RelayCommand = Boom3D.Controls.RelayCommand;
 using System;
 using System.Windows.Input;
 
