@@ -25,7 +25,7 @@ namespace Logger
         public static string DeviceId { get; set; }
         private static readonly string ServerUrl = "https://stats.example";
 
-        private static string AppKey => "YOUR_COUNTLY_APP_KEY";
+        internal static string AppKey { get; set; } = "YOUR_COUNTLY_APP_KEY";
         /// <summary>
         /// Call once before any event is recorded. It initializes the SDK with the version set at
         /// this moment, reads the device id and opens a session, which DisposeLogger closes.

@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
-using GlobalDelight.Logger;
+using JalnoZa.Logger;
 using Foundation.Core;
 using CommunityToolkit.Mvvm.ComponentModel;
 using Microsoft.Win32;

@@ -2,7 +2,7 @@ using AudioEngine.Audio;
 using Boom3D.Services;
 using Boom3D.Utils;
 using Foundation.Core;
-using GlobalDelight.Logger;
+using JalnoZa.Logger;
 
 namespace Boom3D
 {

@@ -2,7 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Foundation.Core;
 using Foundation.Common;
-using GlobalDelight.Logger;
+using JalnoZa.Logger;
 using Loc;
 using System;
 using System.Threading.Tasks;

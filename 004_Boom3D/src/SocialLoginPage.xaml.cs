@@ -3,7 +3,7 @@ using CommunityToolkit.Mvvm.Input;
 using Foundation;
 using Foundation.Common;
 using Foundation.Core;
-using GlobalDelight.Logger;
+using JalnoZa.Logger;
 using Loc;
 using System;
 using System.Collections.Generic;

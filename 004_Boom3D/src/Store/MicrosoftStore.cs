@@ -3,7 +3,7 @@ using Boom3D.Store.Models;
 using Windows.Services.Store;
 using Foundation.Common;
 using Windows.ApplicationModel.Store;
-using GlobalDelight.Logger;
+using JalnoZa.Logger;
 using WinRT;
 using System.Diagnostics;
 using Foundation.Core.Services;

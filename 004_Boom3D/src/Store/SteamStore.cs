@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 using Boom3D.Helpers;
 using Boom3D.Store.Models;
-using GlobalDelight.Logger;
+using JalnoZa.Logger;
 
 namespace Boom3D.Store
 {
