@@ -59,6 +59,7 @@ namespace Boom3D.Tests
                 Consumer second = ServiceProvider.Get<Consumer>();
                 Assert.NotSame(first, second);
                 Assert.Same(ServiceProvider.Get<IGreeter>(), first.Greeter);
+                Assert.NotNull(first.Counter);
                 Assert.NotSame(first.Counter, second.Counter);
                 Assert.Same(ServiceProvider.Get<Registry>(), first.Registry);
                 Assert.Same(Settings.Default, ServiceProvider.Get<Settings>());
@@ -94,11 +95,18 @@ namespace Boom3D.Tests
 
         public class Registry { }
 
+        /// <summary>
+        /// Two constructors, as UserAccount has: the one taking the most bound arguments is used.
+        /// </summary>
         public class Consumer
         {
-            public Consumer(IGreeter greeter, ICounter counter, Registry registry)
+            public Consumer(IGreeter greeter)
             {
                 Greeter = greeter;
+            }
+
+            public Consumer(IGreeter greeter, ICounter counter, Registry registry) : this(greeter)
+            {
                 Counter = counter;
                 Registry = registry;
             }
