@@ -4,7 +4,6 @@ using Boom3D.RadioApp;
 using Boom3D.Store;
 using Boom3D.Utils;
 using Foundation.Api;
-using Foundation.Common.Security;
 using Foundation.Core;
 using Foundation.Core.Abstraction;
 using Foundation.Core.Services;
