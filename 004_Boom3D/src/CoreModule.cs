@@ -2,7 +2,7 @@ using AudioEngine.Audio;
 using Boom3D.Services;
 using Boom3D.Utils;
 using Foundation.Core;
-using GlobalDelight.Logger;
+using JalnoZa.Logger;
 
 namespace Boom3D
 {
@@ -28,6 +28,7 @@ namespace Boom3D
             binder.Bind<IUpdateChecker, UpdateChecker>(true);
             binder.Bind<IUpdateManager, UpdateManager>(true);
             binder.Bind<IFeedbackManager, FeedbackManager>(true);
+            binder.Bind<IDeviceBalanceManager, DeviceBalanceManager>(true);
 
             // Concrete types registered without an interface are resolved by their class.
             binder.BindSingleton<HotKeyManager>();

@@ -19,7 +19,6 @@ using Foundation.Core;
 using Logger;
 using Logger.Analytics;
 using Windows.Graphics.Display;
-using MediaDevice = AudioEngine.Audio.AudioDevice;
 using Boom3D.Views.OnBoardViews;
 using Loc;
 using Windows.Media.Playback;
