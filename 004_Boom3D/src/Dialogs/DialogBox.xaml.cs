@@ -10,7 +10,7 @@ namespace Boom3D.Dialogs
     public partial class DialogBox
     {
         public static readonly DependencyProperty DialogResultProperty =
-        DependencyProperty.Register("DialogResult", typeof(DialogBoxResult), typeof(DialogBox), new PropertyMetadata(null));
+        DependencyProperty.Register("DialogResult", typeof(DialogBoxResult), typeof(DialogBox), new PropertyMetadata(DialogBoxResult.CloseButton));
 
 
         public bool CanShowCloseButton { get; set; } = true;

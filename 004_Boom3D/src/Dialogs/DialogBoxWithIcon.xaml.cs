@@ -51,7 +51,7 @@ namespace Boom3D.Dialogs
             }
         }
         public static readonly DependencyProperty DialogResultProperty =
-            DependencyProperty.Register(nameof(DialogResult), typeof(DialogBoxResult), typeof(DialogBoxWithIcon), new PropertyMetadata(null));
+            DependencyProperty.Register(nameof(DialogResult), typeof(DialogBoxResult), typeof(DialogBoxWithIcon), new PropertyMetadata(DialogBoxResult.CloseButton));
 
         public DialogBoxResult DialogResult 
         { 

@@ -50,7 +50,7 @@ namespace Boom3D.Dialogs
         }
 
         public static readonly DependencyProperty DialogResultProperty =
-            DependencyProperty.Register(nameof(DialogResult), typeof(DialogBoxResult), typeof(DialogBoxWithImage), new PropertyMetadata(null));
+            DependencyProperty.Register(nameof(DialogResult), typeof(DialogBoxResult), typeof(DialogBoxWithImage), new PropertyMetadata(DialogBoxResult.CloseButton));
 
         public DialogBoxResult DialogResult
         {

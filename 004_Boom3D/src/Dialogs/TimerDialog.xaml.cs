@@ -49,7 +49,7 @@ public partial class TimerDialog : Window
     }
 
     public static readonly DependencyProperty DialogResultProperty =
-        DependencyProperty.Register(nameof(DialogResult), typeof(TimeSpan), typeof(TimerDialog), new PropertyMetadata(null));
+        DependencyProperty.Register(nameof(DialogResult), typeof(TimeSpan), typeof(TimerDialog), new PropertyMetadata(TimeSpan.Zero));
 
     void PrimaryButton_Click(object sender, RoutedEventArgs e)
     {
