@@ -4,8 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using static System.Math;
 using System.Runtime.CompilerServices;
-using Boom3D.Commands;
-using Boom.Utils;
 using Microsoft.Win32;
 using Boom3D.Helpers;
 
