@@ -3,7 +3,6 @@ using Boom3D.Core.Properties;
 using Boom3D.Helpers;
 using Boom3D.Models;
 using Boom3D.ViewModels;
-using Countly;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
