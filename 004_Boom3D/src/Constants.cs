@@ -75,5 +75,46 @@ namespace Boom3D
 
         public static string MSStoreUrl = "ms-windows-store://pdp/?ProductId=YOUR_STORE_PRODUCT_ID";
 
+        // Account service (Store/WebStoreServices, ClientServices). Getters, so BaseLoginUrl is read at call time.
+        public static string AuthenticationUrl { get { return BaseLoginUrl + "api/auth/token"; } }
+
+        public static string ProfileUrl { get { return BaseLoginUrl + "api/profile"; } }
+
+        public static string KeyRegisterUrl { get { return BaseLoginUrl + "api/key/register"; } }
+
+        public static string KeyUnregisterUrl { get { return BaseLoginUrl + "api/key/unregister"; } }
+
+        public static string LogoutUrl { get { return BaseLoginUrl + "api/logout"; } }
+
+        public static string RegisterUrl { get { return BaseLoginUrl + "api/register"; } }
+
+        public static string ResendEmailApi { get { return BaseLoginUrl + "api/email/resend"; } }
+
+        public static string SocialLoginUrl { get { return BaseLoginUrl + "api/login/social"; } }
+
+        public static string EmailLoginUrl { get { return BaseLoginUrl + "api/login"; } }
+
+        public static string CheckAccountUrl { get { return BaseLoginUrl + "api/account/check"; } }
+
+        public static string ForgotPasswordApi { get { return BaseLoginUrl + "api/password/forgot"; } }
+
+        /// <summary>
+        /// Partner trial service; TelranixServices appends v1/license.
+        /// </summary>
+        public static readonly string BaseGDUrl = "https://partner.vendor.example/";
+
+        // Older offer and launch reports (Track).
+        public static string OfferNotificationUrl { get { return BaseTracking + "/wininappoffer/checkinappoffer"; } }
+
+        public static string TrackLaunch { get { return BaseTracking + "/tracking/launch"; } }
+
+        public static string LaunchCompleteUrl { get { return BaseTracking + "/tracking/install"; } }
+
+        public const string FacebookCallbackUri = "https://www.facebook.com/connect/login_success.html";
+
+        public static readonly string MassiveFAQUrl = "https://www.vendor.example/boom/help/massive";
+
+        public static readonly string MassiveAPITokenID = "YOUR_MASSIVE_API_TOKEN";
+
     }
 }

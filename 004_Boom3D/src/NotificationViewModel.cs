@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using static Foundation.Core.LogConstant;
+using ContentType = Foundation.Api.ContentContainerType;
 
 namespace Boom3D;
 

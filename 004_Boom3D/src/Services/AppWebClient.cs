@@ -1,5 +1,6 @@
 using Foundation.Core;
 using Newtonsoft.Json;
+using System.Net.Http;
 using System.Threading.Tasks;
 
 namespace Boom3D.Services;
@@ -9,6 +10,13 @@ namespace Boom3D.Services;
 /// </summary>
 internal class AppWebClient : IWebClient
 {
+    /// <summary>
+    /// When set, requests go to this host instead of the url's own; the url's path and query stay.
+    /// </summary>
+    public Uri BaseAddress { get; set; }
+
+    private string Address(string url) => BaseAddress == null ? url : new Uri(BaseAddress, new Uri(url).PathAndQuery).ToString();
+
     public async Task<T> GetAsync<T>(IDictionary<string, object> param, string url)
     {
         T DataObject = default(T);
@@ -17,7 +25,7 @@ internal class AppWebClient : IWebClient
         {
             var collection = param.Select(kvp => $"{kvp.Key}={kvp.Value}");
             string str = string.Join("&", collection);
-            url = $"{url}/?{str}";
+            url = $"{Address(url)}/?{str}";
 
             var response = await _httpClient.GetAsync(url);
             string responseText = await response.Content.ReadAsStringAsync();
@@ -43,7 +51,7 @@ internal class AppWebClient : IWebClient
             _httpClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
             var json = JsonConvert.SerializeObject(param);
 
-            HttpResponseMessage response = await _httpClient.PostAsync(new Uri(url), new StringContent(json, System.Text.Encoding.UTF8, "application/json"));
+            HttpResponseMessage response = await _httpClient.PostAsync(new Uri(Address(url)), new StringContent(json, System.Text.Encoding.UTF8, "application/json"));
 
             // Non-2xx replies yield default(T) without the body being read.
             if (response.IsSuccessStatusCode)
@@ -74,7 +82,7 @@ internal class AppWebClient : IWebClient
 
             // Unlike PostAsync, the body is parsed whatever the status code, so error replies
             // reach the caller as T.
-            var response = await _httpClient.PostAsync(new Uri(url), new StringContent(json, System.Text.Encoding.UTF8, "application/json"));
+            var response = await _httpClient.PostAsync(new Uri(Address(url)), new StringContent(json, System.Text.Encoding.UTF8, "application/json"));
             string responseText = await response.Content.ReadAsStringAsync();
 
             DataObject = JsonConvert.DeserializeObject<T>(responseText);
