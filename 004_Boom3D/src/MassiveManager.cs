@@ -2,7 +2,6 @@ using Boom3D.Dialogs;
 using Boom3D.Helpers;
 using Boom3D.Properties;
 using Foundation.Core;
-using Foundation.Core.RemoteConfigService;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
