@@ -4,8 +4,11 @@ using System.IO;
 using System.Linq;
 using Boom3D.Controls;
 using Boom3D.Data;
+using Boom3D.PlaylistApp;
+using Boom3D.PlaylistApp.Data;
 using Boom3D.RadioApp;
 using Boom3D.RadioApp.Data;
+using Foundation.Core;
 using Xunit;
 
 namespace Boom3D.Tests
@@ -99,21 +102,141 @@ namespace Boom3D.Tests
             Assert.Equal("Pop", pairs["Browser"]);
         }
 
+        private static PlaylistModel Song(string title, string album, string artist, string time, int day, string source = null) =>
+            new PlaylistModel
+            {
+                Title = title, Album = album, Artist = artist, Time = time, Source = source ?? title + ".mp3",
+                AddedTime = new DateTime(2024, 1, day), PlaylistContainer = ""
+            };
+
         [Fact]
-        public void RadioSearchHistory_KeepsEachTextOnceUntilCleared()
+        public void LibrarySongs_ReadBackInEachSortOrder()
         {
-            var history = RadioSearchHistoryDataAccess.Instance;
-            var collection = new ObservableCollection<RadioSearchHistory>();
-            history.LoadRadioSearchHistory(collection);
+            var library = PlaylistDataAccess.Instance;
+            int first = library.AddRow(Song("Bravo", "Zulu", "Mike", "00:03:00", 2));
+            int second = library.AddRow(Song("Alpha", "Yankee", "Oscar", "00:05:00", 1));
+            library.AddRow(Song("Charlie", "Xray", "Kilo", "00:04:00", 3));
 
-            history.AddRadioSearchHistory("jazz", collection);
-            history.AddRadioSearchHistory("rock", collection);
-            history.AddRadioSearchHistory("jazz", collection);
+            Assert.True(first > 0);
+            Assert.Equal(first + 1, second);
 
-            Assert.Equal(new[] { "jazz", "rock" }, collection.Select(h => h.Title));
-            history.ClearRadioSearchHisory();
-            history.LoadRadioSearchHistory(collection);
-            Assert.Empty(collection);
+            string[] Read(int index)
+            {
+                Settings.Default.Playlist.SortPlaylistSelectedIndex = index;
+                return library.ReadData().Select(s => s.Title).ToArray();
+            }
+            Assert.Equal(new[] { "Charlie", "Alpha", "Bravo" }, Read((int)OrderBy.Album));
+            Assert.Equal(new[] { "Alpha", "Bravo", "Charlie" }, Read((int)OrderBy.Title));
+            Assert.Equal(new[] { "Charlie", "Bravo", "Alpha" }, Read((int)OrderBy.Artist));
+            Assert.Equal(new[] { "Alpha", "Charlie", "Bravo" }, Read((int)OrderBy.Time));
+            Assert.Equal(new[] { "Charlie", "Bravo", "Alpha" }, Read((int)OrderBy.AddedTime));
+            Assert.Equal(new[] { "Alpha", "Bravo", "Charlie" }, Read(99));
+        }
+
+        [Fact]
+        public void LibrarySongs_SameFileListedOnceAndRemovedByTitleAndLocation()
+        {
+            var library = PlaylistDataAccess.Instance;
+            library.AddRow(Song("Bravo", "Zulu", "Mike", "00:03:00", 2));
+            library.AddRow(Song("Bravo", "Zulu", "Mike", "00:03:00", 2, "Bravo.mp3"));
+            library.AddRow(Song("Alpha", "Yankee", "Oscar", "00:05:00", 1));
+            var all = new ObservableCollection<PlaylistModel>();
+            var unique = new ObservableCollection<PlaylistModel>();
+
+            library.LoadAllSongsPlaylist(all, unique);
+
+            Assert.Equal(3, all.Count);
+            Assert.Equal(2, unique.Count);
+            Assert.All(all, s => Assert.NotNull(s.AlbumArt));
+            Assert.Equal(2, library.RemoveRow(all.First(s => s.Title == "Bravo")));
+            Assert.Equal(1, library.DeleteAll());
+        }
+
+        [Fact]
+        public void UserPlaylist_CreatedFilledReorderedRenamedAndDeleted()
+        {
+            var playlists = UserPlaylistDataAccess.Instance;
+            Settings.Default.Playlist.MaxCustomPlaylistSortIndex = 0;
+            foreach (var title in new[] { "Rock", "Jazz", "Pop" })
+            {
+                Assert.Equal(1, playlists.AddRow(title));
+                Settings.Default.Playlist.MaxCustomPlaylistSortIndex += 1;
+            }
+            var collection = new ObservableCollection<LibraryItem>();
+            string[] Titles()
+            {
+                playlists.AddUserPlaylistsToCollection(collection);
+                return collection.Select(p => p.Title).ToArray();
+            }
+            Assert.Equal(new[] { "Rock", "Jazz", "Pop" }, Titles());
+            Assert.All(collection, p => Assert.Equal(PageType.UserPlaylist, p.PageName));
+
+            var song = Song("Bravo", "Zulu", "Mike", "00:03:00", 2);
+            song.PlaylistContainer = "Rock$";
+            song.Id = PlaylistDataAccess.Instance.AddRow(song);
+            song.PlaylistContainer = "Rock$Jazz$";
+            Assert.Equal(1, PlaylistDataAccess.UpdatePlaylistContainerValueInPlaylist(song));
+            Settings.Default.Playlist.SortPlaylistSelectedIndex = (int)OrderBy.Title;
+            Assert.Equal("Rock$Jazz$", PlaylistDataAccess.Instance.ReadData().Single().PlaylistContainer);
+
+            playlists.UpdateCustomPlaylistSortIndexValues(0, 2, collection[0]);
+            Assert.Equal(new[] { "Jazz", "Pop", "Rock" }, Titles());
+            playlists.UpdateCustomPlaylistSortIndexValues(2, 0, collection[2]);
+            Assert.Equal(new[] { "Rock", "Jazz", "Pop" }, Titles());
+
+            Assert.Equal(1, playlists.RenamePlaylistInDatabase("Jazz", "Blues"));
+            Assert.Equal(-1, playlists.RenamePlaylistInDatabase("Pop", null));
+
+            var rock = collection[0];
+            Assert.Equal(1, playlists.RemoveRow(rock.Title));
+            Assert.Equal(2, playlists.UpdateCustomPlaylistSortIndexAfterDeletion(rock));
+            Assert.Equal(new[] { "Blues", "Pop" }, Titles());
+            Assert.Equal(new[] { 0, 1 }, collection.Select(p => p.CustomPlaylistSortIndex));
+            Assert.Equal(2, Settings.Default.Playlist.MaxCustomPlaylistSortIndex);
+        }
+
+        [Fact]
+        public void UpNext_ReadInQueueOrderAndRemovedOneById()
+        {
+            var upNext = UpNextPlaylistDataAccess.Instance;
+            upNext.AddRow(new UpNextBoomPlaylistModel { Id = 7, Title = "Third", PlaylistIndex = 2 });
+            upNext.AddRow(new UpNextBoomPlaylistModel { Id = 8, Title = "First", PlaylistIndex = 0 });
+            upNext.AddRow(new UpNextBoomPlaylistModel { Id = 9, Title = "Second", PlaylistIndex = 1 });
+            var queue = new ObservableCollection<UpNextBoomPlaylistModel>();
+
+            upNext.LoadUpNextPlaylist(queue);
+            Assert.Equal(new[] { "First", "Second", "Third" }, queue.Select(q => q.Title));
+
+            Assert.Equal(1, upNext.RemoveRow(queue[1]));
+            upNext.LoadUpNextPlaylist(queue);
+            Assert.Equal(new[] { "First", "Third" }, queue.Select(q => q.Title));
+            Assert.Equal(2, upNext.DeleteAllFromUpNext());
+        }
+
+        [Fact]
+        public void SearchHistory_KeepsEachTextOnceUntilCleared()
+        {
+            var songs = PlaylistSearchHistoryDataAccess.Instance;
+            var songHistory = new ObservableCollection<PlaylistSearchHistory>();
+            var radios = RadioSearchHistoryDataAccess.Instance;
+            var radioHistory = new ObservableCollection<RadioSearchHistory>();
+            songs.LoadPlaylistSearchHistory(songHistory);
+            radios.LoadRadioSearchHistory(radioHistory);
+
+            foreach (var text in new[] { "jazz", "rock", "jazz", "Jazz" })
+            {
+                songs.AddPlaylistSearchHistory(text, songHistory);
+                radios.AddRadioSearchHistory(text, radioHistory);
+            }
+
+            Assert.Equal(new[] { "jazz", "rock", "Jazz" }, songHistory.Select(h => h.Title));
+            Assert.Equal(new[] { "jazz", "rock", "Jazz" }, radioHistory.Select(h => h.Title));
+            songs.ClearPlaylistSearchHisory();
+            radios.ClearRadioSearchHisory();
+            songs.LoadPlaylistSearchHistory(songHistory);
+            radios.LoadRadioSearchHistory(radioHistory);
+            Assert.Empty(songHistory);
+            Assert.Empty(radioHistory);
         }
     }
 }

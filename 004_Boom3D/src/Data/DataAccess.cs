@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Boom3D.Controls;
+using Boom3D.PlaylistApp;
+using Boom3D.PlaylistApp.Data;
 using Boom3D.RadioApp;
 using SQLite;
 
@@ -34,6 +36,9 @@ namespace Boom3D.Data
             Directory.CreateDirectory(Path.GetDirectoryName(DatabasePath));
             using (var connection = new SQLiteConnection(ConnectionString))
             {
+                connection.CreateTable<PlaylistModel>();
+                connection.CreateTable<UpNextBoomPlaylistModel>();
+                connection.CreateTable<PlaylistSearchHistory>();
                 connection.CreateTable<LibraryItem>();
                 connection.CreateTable<RadioContent>();
                 connection.CreateTable<RadioSearchHistory>();
@@ -41,6 +46,8 @@ namespace Boom3D.Data
                 connection.CreateTable<AutomaticEQModel>();
                 connection.CreateTable<DropDownModel>();
             }
+
+            PlaylistDataAccess.Instance.MigratePlaylistData();
         }
 
         /// <summary>

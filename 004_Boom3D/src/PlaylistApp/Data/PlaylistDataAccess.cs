@@ -3,7 +3,6 @@ using System.Linq;
 using Boom3D.Data;
 using Boom3D.Helpers;
 using Boom3D.Playlist.EqualityComparers;
-using RadioModel = Boom3D.RadioApp.RadioModel;
 using SQLite;
 using System.Data;
 

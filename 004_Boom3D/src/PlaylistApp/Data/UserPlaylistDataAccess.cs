@@ -2,7 +2,6 @@ using Foundation.Core;
 using System.Collections.Generic;
 using System.Data;
 using Boom3D.Data;
-using RadioModel = Boom3D.RadioApp.RadioModel;
 
 namespace Boom3D.PlaylistApp.Data
 {
