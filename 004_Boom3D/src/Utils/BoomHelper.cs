@@ -3,6 +3,7 @@ using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using Foundation.Core;
 
 namespace Boom3D.Utils
 {
@@ -11,28 +12,45 @@ namespace Boom3D.Utils
     /// </summary>
     public static class BoomHelper
     {
+        // The file Settings.Default loads (Settings.DefaultFilePath, which is out of reach once
+        // loading it has failed).
+        private static readonly string SettingsFilePath = Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Boom3D", "settings.json");
+
         private static readonly string StartupShortcutPath =
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Startup), "Boom 3D.lnk");
 
         /// <summary>
-        /// Opens the user settings file. A damaged file is deleted and false is returned, so a
-        /// restart begins with default settings.
+        /// Reads the settings files. A damaged one is deleted and false is returned, so a restart
+        /// begins with default settings (Settings.Default can't be read again in this process).
         /// </summary>
         public static bool IsSettingsFileReadable()
         {
             try
             {
+                _ = Settings.Default;
+            }
+            catch (TypeInitializationException)
+            {
+                return !DeleteFile(SettingsFilePath);
+            }
+            try
+            {
                 ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal);
-                return true;
             }
             catch (ConfigurationErrorsException exception)
             {
-                var file = exception.Filename ?? (exception.InnerException as ConfigurationErrorsException)?.Filename;
-                if (string.IsNullOrEmpty(file) || !File.Exists(file))
-                    return true;
-                File.Delete(file);
-                return false;
+                return !DeleteFile(exception.Filename ?? (exception.InnerException as ConfigurationErrorsException)?.Filename);
             }
+            return true;
+        }
+
+        private static bool DeleteFile(string file)
+        {
+            if (string.IsNullOrEmpty(file) || !File.Exists(file))
+                return false;
+            File.Delete(file);
+            return true;
         }
 
         /// <summary>
