@@ -185,6 +185,9 @@ namespace Boom3D.RadioApp
 
         [JsonProperty("error")]
         public Error Error { get; set; }
+
+        [JsonIgnore]
+        public bool IsWorking => string.Equals(Status, "working", StringComparison.OrdinalIgnoreCase);
     }
 
     /// <summary>

@@ -26,6 +26,10 @@ namespace Boom3D.RadioApp
         [Column("BaseLine")]
         public string BaseLine { get; set; }
 
+        // The catalogue's name for BaseLine
+        [Ignore]
+        public string Baseline { get => BaseLine; set => BaseLine = value; }
+
         // Additional Details
         [Column("Description")]
         public string Description { get; set; }
@@ -50,6 +54,10 @@ namespace Boom3D.RadioApp
 
         [Column("TechRating")]
         public int TechRating { get; set; }
+
+        // Stream check reported by the catalogue; not stored
+        [Ignore]
+        public Monitoring Monitoring { get; set; }
 
         // For Favourites
         private bool _favouriteStatus = false;
