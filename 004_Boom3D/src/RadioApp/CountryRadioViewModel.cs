@@ -130,6 +130,7 @@ namespace Boom3D.RadioApp
                             ChildCount = response.Value.Body.Content[i].ChildCount,
                             ProductCount = response.Value.Body.Content[i].ProductCount,
                             Logo = response.Value.Body.Content[i].Logo,
+                            CountryCode = response.Value.Body.Content[i].CountryCode,
                         };
 
                         ContentList.Add(content);
