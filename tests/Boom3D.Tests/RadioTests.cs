@@ -1,8 +1,12 @@
 using System;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Boom3D.Data;
+using Boom3D.Helpers;
 using Boom3D.RadioApp;
+using Boom3D.RadioApp.Data;
 using Foundation.Core.Services;
 using Xunit;
 
@@ -107,6 +111,43 @@ namespace Boom3D.Tests
             Assert.Null(unknown);
             Assert.True(station.CurrentlyPlaying);
             Assert.Same(station, helper.selectedRadio);
+        }
+    }
+
+    /// <summary>
+    /// Favourite stations kept through RadioHelper in a database file in a temp folder.
+    /// </summary>
+    [Collection("Database")]
+    public class RadioFavouriteTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "Boom3DRadioTests-" + Guid.NewGuid().ToString("N"));
+
+        public RadioFavouriteTests()
+        {
+            DataAccess.DatabasePath = Path.Combine(_folder, "Boom3D.sqlite");
+            DataAccess.InitializeDatabase();
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public async Task CustomRadio_IsStoredAsFavouriteAndPlaysItsOwnAddress()
+        {
+            var helper = ServiceProvider.Get<RadioHelper>();
+            var custom = new RadioContent { Name = "Own", Permalink = "http://127.0.0.1:1/own.mp3", IsCustomRadio = true, FavouriteStatus = true };
+
+            FavouriteRadiosDataAccess.Instance.AddRow(custom);
+            FavouriteRadiosDataAccess.Instance.LoadFavouriteRadios(helper.FavouritesRadios);
+            var played = await helper.PlayTheRadio(custom);
+
+            var listed = Assert.Single(helper.FavouritesRadios);
+            Assert.NotSame(custom, listed);
+            Assert.True(listed.IsCustomRadio);
+            Assert.True(listed.CurrentlyPlaying);
+            Assert.Equal(custom.Permalink, played.Item2);
         }
     }
 }
