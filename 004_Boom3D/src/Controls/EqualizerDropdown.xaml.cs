@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Boom3D.Data;
-using Boom3D.Extensions;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Foundation.Core;
