@@ -214,6 +214,25 @@ namespace Boom3D.Tests
         }
 
         [Fact]
+        public void FavouriteRadio_AddedOncePerStationAndRemoved()
+        {
+            var favourites = FavouriteRadiosDataAccess.Instance;
+            var list = new ObservableCollection<RadioContent>();
+
+            Assert.Equal(1, favourites.AddRow(new RadioContent { Permalink = "coral-beat", Name = "Coral Beat" }));
+            Assert.Equal(1, favourites.AddRow(new RadioContent { Permalink = "own", Name = "Own", IsCustomRadio = true }));
+            Assert.Equal(-1, favourites.AddRow("coral-beat"));
+            Assert.ThrowsAny<SQLite.SQLiteException>(() => favourites.AddRow(new RadioContent { Permalink = "own" }));
+            favourites.LoadFavouriteRadios(list);
+            Assert.Equal(new[] { "coral-beat", "own" }, list.Select(r => r.Permalink).OrderBy(p => p));
+            Assert.True(list.Single(r => r.Permalink == "own").IsCustomRadio);
+
+            favourites.RemoveRow(list.First(r => r.Permalink == "coral-beat"));
+            favourites.LoadFavouriteRadios(list);
+            Assert.Equal("own", Assert.Single(list).Permalink);
+        }
+
+        [Fact]
         public void SearchHistory_KeepsEachTextOnceUntilCleared()
         {
             var songs = PlaylistSearchHistoryDataAccess.Instance;
