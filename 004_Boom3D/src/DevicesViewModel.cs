@@ -111,7 +111,7 @@ namespace Boom3D
             if (obj != null)
             {
                 var device = obj as DeviceInformation;
-                // Stored before connecting because the Connected state arrives through
+                // Stored before connecting because the Opened state arrives through
                 // RemoteAudioManager_ConnectionState, which shows this name.
                 _selectedDeviceName = device.Name;
                 if (!_isConnecting)
@@ -137,7 +137,7 @@ namespace Boom3D
 
         private void RemoteAudioManager_ConnectionState(object sender, AudioPlaybackConnectionState e)
         {
-            if (e == AudioPlaybackConnectionState.Connected)
+            if (e == AudioPlaybackConnectionState.Opened)
             {
                 SelectedRemoteDeviceName = _selectedDeviceName;
             }
@@ -146,8 +146,8 @@ namespace Boom3D
                 SelectedRemoteDeviceName = string.Empty;
             }
 
-            // Any state other than Connected counts as disconnected and clears the shown name.
-            IsRemoteDeviceConnected = e == AudioPlaybackConnectionState.Connected;
+            // Any state other than Opened counts as disconnected and clears the shown name.
+            IsRemoteDeviceConnected = e == AudioPlaybackConnectionState.Opened;
             OnPropertyChanged(nameof(IsRemoteDeviceConnected));
         }
 
