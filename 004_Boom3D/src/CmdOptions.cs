@@ -1,6 +1,6 @@
 using CommandLine;
 
-namespace Boom3D
+namespace JalnoZa.Common
 {
     /// <summary>
     /// Command-line options, parsed by App.OnStartup.

@@ -1,4 +1,4 @@
-using Boom3D;
+using JalnoZa.Common;
 using CommandLine;
 using Xunit;
 

@@ -1,4 +1,3 @@
-using AudioEngine.Audio.Effects.Hotkey;
 using Boom3D.Controls;
 using Boom3D.Dialogs;
 using Boom3D.Models;
@@ -29,7 +28,7 @@ namespace Boom3D.Views
         /// <summary>
         /// Static and shared by every Chrome instance.
         /// </summary>
-        internal static ObservableCollection<HotkeyModel> HotkeyList = new ObservableCollection<HotkeyModel>();
+        internal static ObservableCollection<Hotkey> HotkeyList = new ObservableCollection<Hotkey>();
 
         public Chrome()
         {
