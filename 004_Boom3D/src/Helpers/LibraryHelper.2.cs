@@ -3,6 +3,7 @@ using Loc;
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using System.Windows.Controls;
 using FileInfo = System.IO.FileInfo;
 using Image = System.Drawing.Image;
 using ImageFormat = System.Drawing.Imaging.ImageFormat;
@@ -118,6 +119,13 @@ namespace Boom3D.Helpers
                 input.CopyTo(ms);
                 return ms.ToArray();
             }
+        }
+
+        public static ScrollViewer GetScroll(ListBox listBox)
+        {
+            // This depends on the ListBox template holding a part named "Bd" that is a Border
+            // wrapping a ScrollViewer. Any other template throws NullReferenceException.
+            return (listBox.Template.FindName("Bd", listBox) as Border).Child as ScrollViewer;
         }
     }
 

@@ -292,13 +292,6 @@ namespace Boom3D.Helpers
             return regex.IsMatch(email);
         }
 
-        public static ScrollViewer GetScroll(ListBox listBox)
-        {
-            // This depends on the ListBox template holding a part named "Bd" that is a Border
-            // wrapping a ScrollViewer. Any other template throws NullReferenceException.
-            return (listBox.Template.FindName("Bd", listBox) as Border).Child as ScrollViewer;
-        }
-
         public static string Base64Encode(string plainText)
         {
             // UTF-8 is used both ways, so non-ASCII text round-trips through Base64Decode and
