@@ -1,3 +1,4 @@
+using Boom3D.Store;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Foundation;

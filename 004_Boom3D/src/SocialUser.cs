@@ -1,11 +1,11 @@
 using Newtonsoft.Json;
 
-namespace Boom3D
+namespace Foundation.AccountApi
 {
     /// <summary>
     /// Fields absent from the response stay null.
     /// </summary>
-    class SocialUser:Facebook.ISocialUser
+    public class SocialUser:Facebook.ISocialUser
     {
 
         [JsonProperty("email")]
@@ -54,6 +54,18 @@ namespace Boom3D
             get;
             set;
         }
-   
+
+        // The names the sign-in code (FacebookAuth, GoogleServices) sets; the same values as above.
+        [JsonIgnore]
+        public string UserID { get => Id; set => Id = value; }
+
+        [JsonIgnore]
+        public string EmailID { get => Email; set => Email = value; }
+
+        [JsonIgnore]
+        public string ImageURL { get => ImageUrl; set => ImageUrl = value; }
+
+        [JsonIgnore]
+        public SocialMediaType SocialMediaType { get; set; }
     }
 }

@@ -12,7 +12,7 @@ namespace Boom3D
     {
         public User(string emailid, string username, bool offer, string installedAt, string userId, List<Device> devices, List<Purchase> purchases, string source, string session, string appaccesstoken, string createdAt)
         {
-            Emailid = emailid;
+            EmailId = emailid;
             Username = username;
             Offer = offer;
             InstalledAt = installedAt;
@@ -26,7 +26,7 @@ namespace Boom3D
         }
 
         [JsonProperty("emailid")]
-        public string Emailid { get; set; }
+        public string EmailId { get; set; }
 
         [JsonProperty("username")]
         public string Username { get; set; }
@@ -57,6 +57,12 @@ namespace Boom3D
 
         [JsonProperty("created_at")]
         public string CreatedAt { get; set; }
+
+        /// <summary>
+        /// The service's error code when it refuses the request (0 otherwise).
+        /// </summary>
+        [JsonProperty("code")]
+        internal int Code { get; set; }
 
         /// <summary>
         /// Recomputed on every read. Because it is public and not marked JsonIgnore, Newtonsoft

@@ -22,6 +22,18 @@ namespace Boom3D
         public string Reason { get; private set; }
 
         /// <summary>
+        /// The service's error code when it refuses the request (0 otherwise).
+        /// </summary>
+        [JsonProperty("code")]
+        internal int Code { get; private set; }
+
+        /// <summary>
+        /// The named status of a login or key registration, e.g. ValidationSucceed.
+        /// </summary>
+        [JsonProperty("statusCode")]
+        internal string StatusCode { get; private set; }
+
+        /// <summary>
         /// A long here, while User.InstalledAt is a string.
         /// </summary>
         [JsonProperty("installed_at")]

@@ -14,26 +14,26 @@ internal static class Account
     public static void Map(WebApplication app)
     {
         app.MapPost("/api/auth/token", (JsonObject body) => string.IsNullOrEmpty(Str(body, "deviceid"))
-            ? Refuse(400, 1000, "deviceid is missing")
+            ? Refuse(1000, "deviceid is missing")
             : Results.Json(new { appaccesstoken = Guid.NewGuid().ToString("N") }));
 
         app.MapPost("/api/register", (JsonObject body, VendorState state) =>
         {
             var email = Str(body, "email")?.Trim().ToLowerInvariant();
             if (string.IsNullOrEmpty(email) || string.IsNullOrEmpty(Str(body, "password")))
-                return Refuse(400, 1000, "email and password are required");
+                return Refuse(1000, "email and password are required");
             var member = new Member(email, Str(body, "password"), Str(body, "name"), Guid.NewGuid().ToString("N"), "custom", Now());
             if (!state.Accounts.TryAdd(email, member))
-                return Refuse(409, 1006, "an account with this email exists");
+                return Refuse(1006, "an account with this email exists");
             return Results.Json(new { status = "1", reason = "registered", userid = member.UserId, source = member.Source, created_at = member.CreatedAt });
         });
 
         app.MapPost("/api/login", (JsonObject body, VendorState state) =>
         {
             if (!state.Accounts.TryGetValue(Str(body, "email")?.Trim().ToLowerInvariant() ?? "", out var member))
-                return Refuse(404, 1005, "no account with this email");
+                return Refuse(1005, "no account with this email");
             if (member.Password != Str(body, "password"))
-                return Refuse(401, 1004, "wrong password");
+                return Refuse(1004, "wrong password");
             return SignIn(member, state);
         });
 
@@ -42,7 +42,7 @@ internal static class Account
             var info = body["user_info"] as JsonObject;
             var email = (Str(body, "emailid") is { Length: > 0 } e ? e : Str(info, "emailID"))?.ToLowerInvariant();
             if (string.IsNullOrEmpty(email) || string.IsNullOrEmpty(Str(body, "access_token")))
-                return Refuse(400, 1000, "social user and access token are required");
+                return Refuse(1000, "social user and access token are required");
             var member = state.Accounts.GetOrAdd(email, _ => new Member(email, null, Str(body, "username"), Guid.NewGuid().ToString("N"), Str(body, "source"), Now()));
             return SignIn(member, state);
         });
@@ -50,13 +50,13 @@ internal static class Account
         app.MapPost("/api/logout", (JsonObject body, VendorState state) =>
             state.Sessions.TryRemove(Str(body, "session") ?? "", out _)
                 ? Results.Json(new { status = "1", reason = "logged out" })
-                : Refuse(401, 1003, "unknown session"));
+                : Refuse(1003, "unknown session"));
 
         app.MapPost("/api/profile", (JsonObject body, VendorState state) =>
         {
             var session = Str(body, "session") ?? "";
             if (!state.Sessions.TryGetValue(session, out var email) || state.Accounts[email].UserId != Str(body, "userid"))
-                return Refuse(401, 1003, "unknown session");
+                return Refuse(1003, "unknown session");
             var m = state.Accounts[email];
             return Results.Json(new
             {
@@ -80,7 +80,7 @@ internal static class Account
 
         // The licence server always refuses.
         app.MapPost("/api/key/register", () => Results.Json(new { status = "0", statusCode = "BadRequest", reason = "licence key not accepted" }));
-        app.MapPost("/api/key/unregister", () => Refuse(403, 1007, "no licence to unregister"));
+        app.MapPost("/api/key/unregister", () => Refuse(1007, "no licence to unregister"));
 
         // The store's purchase collection is always empty: unpaid.
         app.MapPost("/api/store/token", () => Results.Json(new { accessToken = Guid.NewGuid().ToString("N") }));
@@ -110,10 +110,11 @@ internal static class Account
     static IResult Known(VendorState state, string email, string done) =>
         state.Accounts.ContainsKey(email?.Trim().ToLowerInvariant() ?? "")
             ? Results.Json(new { status = "1", reason = done })
-            : Refuse(404, 1005, "no account with this email");
+            : Refuse(1005, "no account with this email");
 
-    static IResult Refuse(int httpStatus, int code, string reason) =>
-        Results.Json(new { status = "0", code, reason }, statusCode: httpStatus);
+    // A refusal is an answer (HTTP 200), as the client reads it: it keeps a reply's body only on success.
+    static IResult Refuse(int code, string reason) =>
+        Results.Json(new { status = "0", code, reason });
 
     static IResult Page(string text) =>
         Results.Content($"<!DOCTYPE html><html><body><p>{System.Net.WebUtility.HtmlEncode(text)}</p></body></html>", "text/html");

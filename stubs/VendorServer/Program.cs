@@ -25,11 +25,11 @@
 //               api/logout, api/profile, api/account/check, api/email/resend, api/password/forgot,
 //               api/key/register, api/key/unregister, api/store/token, api/store/collection;
 //               GET profile/info/{deviceId}/{token}/{userId}/{session}. Request fields as Store/WebStoreServices.cs
-//               sends them. Errors: HTTP 4xx with {status:"0", code, reason}: 1000 missing field, 1003 unknown
+//               sends them. Refusals: HTTP 200 with {status:"0", code, reason}: 1000 missing field, 1003 unknown
 //               session, 1004 wrong password, 1005 no account, 1006 account exists, 1007 licence refused. Login -> {status:"1", statusCode:"ValidationSucceed",
 //               userid, session}; account/check -> {status:"NotExist"|"Found"|"ExistConfirmedFacebook"|
-//               "ExistConfirmedGoogle"}; key/register -> 200 {status:"0", statusCode:"BadRequest"} (always refused);
-//               key/unregister -> 403; profile purchases and store collection are always empty (unpaid).
+//               "ExistConfirmedGoogle"}; key/register -> {status:"0", statusCode:"BadRequest"} (always refused);
+//               key/unregister -> {status:"0", code:1007}; profile purchases and store collection are always empty (unpaid).
 //   Trial       POST/GET /v1/license      (Constants.BaseGDUrl) -> 403 {isSuccess:false, code:"InvalidKey"}
 //   Store page  GET  /store               (Constants.StoreBaseUrl) plain page, nothing can be bought
 //   Radio       (base Constants.RadioUrl, every call with ?client_id=Constants.RadioApiClientId, else 401;

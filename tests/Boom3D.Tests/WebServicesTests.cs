@@ -93,7 +93,7 @@ public class WebServicesTests
         var unknownSession = new Dictionary<string, object> { { "session", "none" }, { "userid", "none" } };
 
         Assert.Null(await down.PostAsync<WebResponseResult>(unknownSession, FeedbackUrl));
-        Assert.Null(await up.PostAsync<WebResponseResult>(unknownSession, "https://login.vendor.example/api/profile"));
+        Assert.Null(await up.PostAsync<WebResponseResult>(unknownSession, "https://partner.vendor.example/v1/license"));
         var refusal = await up.PostAsync2<WebResponseResult>(unknownSession, "https://login.vendor.example/api/profile");
         Assert.Equal("0", refusal.Status);
         Assert.Equal("unknown session", refusal.Reason);

@@ -17,16 +17,16 @@ namespace Boom3D.Converters
             switch ((AccountPage)value)
             {
                 case AccountPage.LaunchAccount: return new Pages.LaunchAccountPage();
-                case AccountPage.Login: return new Pages.LoginPage();
-                case AccountPage.SignUp: return new Pages.SignupPage();
-                case AccountPage.Social: return new Pages.SocialLoginPage();
+                case AccountPage.Login: return new Pages.LoginPage("", "");
+                case AccountPage.SignUp: return new Pages.SignupPage("", "");
+                case AccountPage.Social: return new Pages.SocialLoginPage(AccountType.Default);
                 case AccountPage.License: return new Pages.LicenseRegistrationPage();
                 // The three check pages share one type and are told apart by the value passed in.
                 case AccountPage.CheckLogin: return new Pages.CheckAccountPage(AccountPage.CheckLogin);
                 case AccountPage.CheckSignup: return new Pages.CheckAccountPage(AccountPage.CheckSignup);
                 case AccountPage.CheckUnlock: return new Pages.CheckAccountPage(AccountPage.CheckUnlock);
-                case AccountPage.ConfirmEmail: return new Pages.ConfirmEmailPage();
-                case AccountPage.ForgotPassword: return new Pages.ForgotPasswordPage();
+                case AccountPage.ConfirmEmail: return new Pages.ConfirmEmailPage("");
+                case AccountPage.ForgotPassword: return new Pages.ForgotPasswordPage("");
                 // Null and unlisted values give no page.
                 case AccountPage.Null:
                 default:

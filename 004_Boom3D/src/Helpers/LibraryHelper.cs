@@ -1,7 +1,5 @@
 using Boom3D.Dialogs;
-using Boom3D.NetworkManager;
 using Boom3D.PlaylistApp;
-using BoomVideoDownloader.Serivces;
 using Foundation.Core;
 using Loc;
 using Microsoft.Toolkit.Uwp.Notifications;

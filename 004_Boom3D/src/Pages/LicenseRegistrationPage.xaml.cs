@@ -1,5 +1,6 @@
 using Boom3D.Dialogs;
 using Boom3D.Helpers;
+using Boom3D.Store;
 using Boom3D.ViewModels;
 using Boom3D.Views;
 using Foundation.AccountApi;

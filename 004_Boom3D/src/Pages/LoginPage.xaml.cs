@@ -4,6 +4,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using Boom3D.Dialogs;
 using Boom3D.Helpers;
+using Boom3D.Store;
 using Boom3D.ViewModels;
 using Foundation.AccountApi;
 

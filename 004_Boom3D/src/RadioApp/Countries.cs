@@ -346,14 +346,3 @@ namespace Boom3D.RadioApp
         public TopicBody Body { get; set; }
     }
 }
-
-/// <summary>
-/// Written as the member name, Unverified or Verified, instead of 0 or 1, so renaming a member
-/// changes the JSON. Declared outside any namespace.
-/// </summary>
-[JsonConverter(typeof(StringEnumConverter))]
-public enum EmailStatus
-{
-    Unverified,
-    Verified
-}

@@ -23,7 +23,7 @@ public abstract class BaseUserAccount : NotifyPropertyChanged, IUserAccount, ISo
     /// <summary>
     /// User account info
     /// </summary>
-    public UserInfoResponse? User { get; internal set; }
+    public IUser? User { get; internal set; }
     public virtual event Action? LoginSuccess;
     public virtual Task<EmailStatus> CheckAccount(string email)
     {
@@ -145,7 +145,7 @@ public abstract class BaseUserAccount : NotifyPropertyChanged, IUserAccount, ISo
     /// </summary>
     protected double GetExtendedTrialDays()
     {
-        var extraDays = License.ExtendTrialDays;
+        double extraDays = License.ExtendTrialDays;
 
         if (!License.IsDefaultTrialExpired && !License.IsLoggedIn)
         {

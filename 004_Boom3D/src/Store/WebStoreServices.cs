@@ -211,7 +211,7 @@ namespace Boom3D.Store
             };
 
             // A null reply yields an empty reason.
-            IUserRequestResult result = await _webClient.PostAsync<IUserRequestResult>(requestData, Constants.ForgotPasswordApi);
+            IUserRequestResult result = await _webClient.PostAsync<UserRequestResult>(requestData, Constants.ForgotPasswordApi);
             return result != null ? result.Reason : "";
         }
     }
