@@ -17,7 +17,7 @@ namespace Boom3D.Store
 
         public override StorePrice Price { get; }
 
-        public MockMicrosoftStore(IUserAccount userAccount) : base(userAccount)
+        public MockMicrosoftStore(IUserAccount userAccount, JalnoZa.Logger.ILogger logger) : base(userAccount, logger)
         {
             _storeContext = StoreContext.GetDefault();
             _storeContext.OfflineLicensesChanged += StoreContext_OfflineLicensesChanged;
