@@ -29,6 +29,9 @@ namespace Boom3D.Store
         {
             _userAccount = userAccount;
             _loopbackController = loopbackController;
+            // The account's pages (sign-up confirmation, web login) send the browser back to the
+            // loopback address, so it listens from the start.
+            _ = loopbackController.ReceiveCodeAsync();
         }
 
         /// <summary>
