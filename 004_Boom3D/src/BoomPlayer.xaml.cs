@@ -488,7 +488,7 @@ namespace Boom3D
                 Application.Current.Dispatcher.Invoke(() =>
                 {
 
-                    NextFromPlaylist = NextFromPlaylist.Shuffle();
+                    NextFromPlaylist = CollectionExtentions.Shuffle(NextFromPlaylist);
                 });
             }
         }
@@ -1599,7 +1599,7 @@ namespace Boom3D
         /// the head of Up Next. Fourth, the head of Next From. Finally, with both queues empty,
         /// Repeat All refills Next From from the whole playlist; otherwise playback resets.
         /// </summary>
-        public async void PlayNext(bool Play = true, bool ResetPosition = false, bool PlayingSongDeleted = false)
+        public async void PlayNext(bool PlayNow = true, bool ResetPosition = false, bool PlayingSongDeleted = false)
         {
             // Every advance is marked Manual, including the automatic one after MediaEnded.
             // PlayAudioFile therefore checks that the file exists and reports a missing one.
@@ -1608,7 +1608,7 @@ namespace Boom3D
             {
                 // loop is true here, so PlayAudioFile restarts the song instead of treating the
                 // same Id as a play/pause toggle.
-                var tempForPlayAudio = await PlayAudioFile(CurrentlyPlayingPlaylist[0], Play, true, true, ResetPosition);
+                var tempForPlayAudio = await PlayAudioFile(CurrentlyPlayingPlaylist[0], PlayNow, true, true, ResetPosition);
                 if (tempForPlayAudio != null)
                 {
                     // There is no retry after a missing file here, because the same single song
@@ -1664,7 +1664,7 @@ namespace Boom3D
                         }
                     }
                 }
-                var tempForPlayAudio = await PlayAudioFile(selectedSong, Play, true, true, ResetPosition);
+                var tempForPlayAudio = await PlayAudioFile(selectedSong, PlayNow, true, true, ResetPosition);
                 if (tempForPlayAudio != null)
                 {
                     new Dialogs.DialogBox(Loc.LocStrings.FileDoesntExistText + "\n" + tempForPlayAudio, DialogBoxButtons.PrimarySecondary, "").ShowDialog();
@@ -1695,7 +1695,7 @@ namespace Boom3D
                 // PlayAudioFile would only toggle pause on it.
                 if (CurrentlyPlayingMedia != null && selectedSong.Id == CurrentlyPlayingMedia.Id)
                 {
-                    var tempForPlayAudio = await PlayAudioFile(selectedSong, Play, true, true, ResetPosition);
+                    var tempForPlayAudio = await PlayAudioFile(selectedSong, PlayNow, true, true, ResetPosition);
                     if (tempForPlayAudio != null)
                     {
                         new Dialogs.DialogBox(Loc.LocStrings.FileDoesntExistText + "\n" + tempForPlayAudio, DialogBoxButtons.PrimarySecondary, "").ShowDialog();
@@ -1704,7 +1704,7 @@ namespace Boom3D
                 }
                 else
                 {
-                    var tempForPlayAudio = await PlayAudioFile(selectedSong, Play, false, false, ResetPosition);
+                    var tempForPlayAudio = await PlayAudioFile(selectedSong, PlayNow, false, false, ResetPosition);
                     if (tempForPlayAudio != null)
                     {
                         new Dialogs.DialogBox(Loc.LocStrings.FileDoesntExistText + "\n" + tempForPlayAudio, DialogBoxButtons.PrimarySecondary, "").ShowDialog();
@@ -1725,7 +1725,7 @@ namespace Boom3D
                 // instead of toggling pause.
                 if (CurrentlyPlayingMedia != null && selectedSong.Source == CurrentlyPlayingMedia.Source)
                 {
-                    var tempForPlayAudio = await PlayAudioFile(selectedSong, Play, true, true, ResetPosition);
+                    var tempForPlayAudio = await PlayAudioFile(selectedSong, PlayNow, true, true, ResetPosition);
                     if (tempForPlayAudio != null)
                     {
                         new Dialogs.DialogBox(Loc.LocStrings.FileDoesntExistText + "\n" + tempForPlayAudio, DialogBoxButtons.PrimarySecondary, "").ShowDialog();
@@ -1744,7 +1744,7 @@ namespace Boom3D
                     {
                         selectedSongIndex = 0;
                     }
-                    var tempForPlayAudio = await PlayAudioFile(selectedSong, Play, false, false, ResetPosition);
+                    var tempForPlayAudio = await PlayAudioFile(selectedSong, PlayNow, false, false, ResetPosition);
                     if (tempForPlayAudio != null)
                     {
                         new Dialogs.DialogBox(Loc.LocStrings.FileDoesntExistText + "\n" + tempForPlayAudio, DialogBoxButtons.PrimarySecondary, "").ShowDialog();

@@ -1,4 +1,3 @@
-using Boom3D.Config;
 using Boom3D.Dialogs;
 using Boom3D.Helpers;
 using Boom3D.PlaylistApp;
@@ -166,8 +165,31 @@ namespace Boom3D.Controls
                         Foundation.Core.Settings.Default.Playlist.SearchTypeSelectedIndex = 1;
                         break;
                 }
+
+                LibraryPageFrame.Navigate(GetLibraryPage(baseValue));
             }
         }
+
+        /// <summary>
+        /// The page of a library entry, shown beside the entries. The radio and default playlist
+        /// pages are kept once made; a user playlist page is made for its title. Radio sections
+        /// whose views are not in the build yet show no page.
+        /// </summary>
+        private static Page GetLibraryPage(LibraryItem item)
+        {
+            switch (item.PageName)
+            {
+                case PageType.AllSongsPlaylist: return AllSongsPlaylist.Instance;
+                case PageType.RecentlyAddedPlaylist: return RecentlyAddedPlaylist.Instance;
+                case PageType.RecentlyPlayedPlaylist: return RecentlyPlayedPlaylist.Instance;
+                case PageType.MostPlayedPlaylist: return MostPlayedPlaylist.Instance;
+                case PageType.UserPlaylist: return UserPlaylist.GetInstance(item.Title);
+                case PageType.FavouritesRadio: return _favouritesRadioView ??= new FavouritesRadioView();
+                default: return null;
+            }
+        }
+
+        private static FavouritesRadioView _favouritesRadioView;
 
         public ObservableCollection<PlaylistModel> CurrentlyDisplayedPlaylist
         {

@@ -1,4 +1,3 @@
-using Boom3D.Config;
 using Boom3D.Dialogs;
 using Boom3D.Helpers;
 using Boom3D.PlaylistApp;

@@ -11,7 +11,8 @@ namespace Boom3D
     }
 
     /// <summary>
-    /// The button that closed a dialog. Primary is the name some callers use for PrimaryButton.
+    /// The button that closed a dialog. Primary and Ok are the names some callers use for
+    /// PrimaryButton.
     /// </summary>
     public enum DialogBoxResult
     {
@@ -19,6 +20,7 @@ namespace Boom3D
         SecondaryButton,
         AlternateButton,
         CloseButton,
-        Primary = PrimaryButton
+        Primary = PrimaryButton,
+        Ok = PrimaryButton
     }
 }

@@ -10,7 +10,7 @@ using ImageFormat = System.Drawing.Imaging.ImageFormat;
 namespace Boom3D.Helpers
 {
     /// <summary>
-    /// The audio-file part of LibraryHelper: tags and art of a song file.
+    /// The audio-file part of LibraryHelper: tags and art of a song file, and the network check.
     /// </summary>
     public static partial class LibraryHelper
     {
@@ -108,6 +108,12 @@ namespace Boom3D.Helpers
             Windows.Storage.Streams.IRandomAccessStream randomAccessStream = thumbnail;
 
             return ReadFully(randomAccessStream.AsStream());
+        }
+
+        public static bool IsInternetAvailable()
+        {
+            int Desc;
+            return NativeMethods.InternetGetConnectedState(out Desc, 0);
         }
 
         public static byte[] ReadFully(Stream input)

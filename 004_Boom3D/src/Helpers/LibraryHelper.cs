@@ -254,12 +254,6 @@ namespace Boom3D.Helpers
             return new BitmapImage(new Uri(uri, UriKind.RelativeOrAbsolute));
         }
 
-        public static bool IsInternetAvailable()
-        {
-            int Desc;
-            return NativeMethods.InternetGetConnectedState(out Desc, 0);
-        }
-
         public static bool IsInternetAvailablePrompt()
         {
             if (!IsInternetAvailable())

@@ -12,7 +12,10 @@ namespace Boom3D.PlaylistApp
     {
         Compact,
         Extended,
-        Library
+        Library,
+        Container,
+        QueueItem,
+        UpNextQueueItem
     }
 
     /// <summary>
