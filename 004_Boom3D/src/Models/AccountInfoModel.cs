@@ -6,7 +6,7 @@ namespace Boom3D.Models
     public class AccountInfoModel
     {
         [JsonProperty("status")]
-        public CheckAccountResponse Status { get; set; }
+        public EmailStatus Status { get; set; }
 
         /// <summary>
         /// Typed as object, so Json.NET keeps whatever shape arrives; the Reason class below is not

@@ -36,5 +36,17 @@ namespace Boom3D.Properties {
                 this["IsDataSent"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        public long MassiveOptInDateTime {
+            get {
+                return ((long)(this["MassiveOptInDateTime"]));
+            }
+            set {
+                this["MassiveOptInDateTime"] = value;
+            }
+        }
     }
 }

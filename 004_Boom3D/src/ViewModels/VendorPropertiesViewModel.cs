@@ -23,7 +23,7 @@ namespace Boom3D.ViewModels
             }
             catch (FileNotFoundException)
             {
-                VendorProperties.VendorId = Constants.PaddleId;
+                VendorProperties.ResellerId = Constants.PaddleId;
             }
         }
     }
