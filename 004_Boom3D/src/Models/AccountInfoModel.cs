@@ -7,7 +7,6 @@ namespace Boom3D.Models
     {
         [JsonProperty("status")]
         public Foundation.AccountApi.EmailStatus Status { get; set; }
-        public EmailStatus Status { get; set; }
 
         /// <summary>
         /// Typed as object, so Json.NET keeps whatever shape arrives; the Reason class below is not
