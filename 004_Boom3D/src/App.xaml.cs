@@ -14,6 +14,7 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using Boom3D.Data;
+using Boom3D.Store;
 using Loc;
 using Boom3D.Properties;
 using Boom3D.ViewModels;
@@ -44,7 +45,7 @@ namespace Boom3D
 
         #region Properties
 
-        public static CmdOptions CmdOptions { get; private set; }
+        public static CmdOptions CmdOptions { get; private set; } = new CmdOptions();
 
         public static DateTime LaunchDateTime { get; private set; }
         public static string SystemLanguageCode { get; private set; }

@@ -59,7 +59,7 @@ namespace Boom3D
                     }
                 }
                 catch (Exception) { }
-            }, delayInMilliSeconds: 5000);
+            }, delay: 5000);
 
             // Runs immediately and does not wait for the delayed tracking.
             if (settings.IsFirstRun && settings.IsRunOnStartupEnabled)

@@ -5,7 +5,6 @@ using Boom3D.Store;
 using Boom3D.Utils;
 using Foundation.Api;
 using Foundation.Core;
-using Foundation.Core.Abstraction;
 using Foundation.Core.Services;
 using Loc;
 

@@ -5,10 +5,11 @@ using System.IO;
 using System.Linq;
 using Foundation.Core;
 
-namespace Boom3D.Utils
+namespace Boom3D
 {
     /// <summary>
-    /// Start-up helpers: settings file check, restart, and the Startup-folder shortcut.
+    /// Start-up helpers: settings file check, restart, the Startup-folder shortcut and the clock
+    /// check.
     /// </summary>
     public static class BoomHelper
     {
@@ -72,6 +73,14 @@ namespace Boom3D.Utils
             shortcut.Arguments = "--tray";
             shortcut.WorkingDirectory = AppContext.BaseDirectory;
             shortcut.Save();
+        }
+
+        /// <summary>
+        /// True when the clock has been set back since this launch.
+        /// </summary>
+        public static bool IsDateTimeChanged()
+        {
+            return DateTime.Now < App.LaunchDateTime;
         }
 
         public static void DeleteBoomStartupShortcut()
