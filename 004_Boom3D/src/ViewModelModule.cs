@@ -17,7 +17,7 @@ namespace Boom3D
         /// </summary>
         public void OnLoad(IBinder Binder)
         {
-            Binder.BindToSelf<ChromeViewModel>();
+            Binder.BindSingleton<ChromeViewModel>();
             Binder.BindToSelf<AllSongsPlaylistViewModel>();
             Binder.BindToSelf<UserPlaylistViewModel>();
             Binder.BindToSelf<PlaylistItemViewModel>();
