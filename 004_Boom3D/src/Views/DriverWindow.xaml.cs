@@ -21,7 +21,7 @@ namespace Boom3D.Views
         /// </summary>
         public static readonly DependencyProperty DialogResultProperty =
          DependencyProperty.Register(nameof(DialogResult), typeof(DriverActionResult),
-         typeof(DriverWindow), new PropertyMetadata(null));
+         typeof(DriverWindow), new PropertyMetadata(DriverActionResult.None));
 
         readonly DriverAction action;
         DriverViewModel viewModel;
