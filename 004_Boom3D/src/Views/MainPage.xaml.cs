@@ -158,6 +158,7 @@ namespace Boom3D.Views
                 if (!viewModel.Store.License.IsExpired || viewModel.Store.License.HasJoined)
                 {
                     viewModel.IsBoomAudioOn = !viewModel.IsBoomAudioOn;
+                    viewModel.ToggleBoomCommand.Execute(null);
                     new HotkeyIndicator(9001);
                 }
             }
