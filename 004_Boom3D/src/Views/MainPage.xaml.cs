@@ -178,6 +178,7 @@ namespace Boom3D.Views
                         return;                    
 
                     Settings.Default.Equalizer.IsEqualizerOn = !Settings.Default.Equalizer.IsEqualizerOn;
+                    audioEffectController.InitEqualizer();
                     // The indicator is shown only when a preset other than the first is selected.
                     if (Settings.Default.Equalizer.EqualizerSelectedIndex != 0)
                         new HotkeyIndicator(9003);
