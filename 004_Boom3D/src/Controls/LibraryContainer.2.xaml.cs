@@ -172,8 +172,8 @@ namespace Boom3D.Controls
 
         /// <summary>
         /// The page of a library entry, shown beside the entries. The radio and default playlist
-        /// pages are kept once made; a user playlist page is made for its title. Radio sections
-        /// whose views are not in the build yet show no page.
+        /// pages are kept once made; a user playlist page is made for its title. The local radio
+        /// section shows no page while its view is not in the build.
         /// </summary>
         private static Page GetLibraryPage(LibraryItem item)
         {
@@ -185,6 +185,15 @@ namespace Boom3D.Controls
                 case PageType.MostPlayedPlaylist: return MostPlayedPlaylist.Instance;
                 case PageType.UserPlaylist: return UserPlaylist.GetInstance(item.Title);
                 case PageType.FavouritesRadio: return _favouritesRadioView ??= new FavouritesRadioView();
+                case PageType.CountryRadio: return CountryRadioView.Instance ?? new CountryRadioView();
+                case PageType.PopularRadio: return PopularRadioView.Instance ?? new PopularRadioView();
+                case PageType.MoodsRadio: return MoodsRadioView.Instance ?? new MoodsRadioView();
+                case PageType.MusicGenreRadio: return MusicGenreRadioView.Instance ?? new MusicGenreRadioView();
+                case PageType.ShowsOnAirRadio: return ShowsOnAirRadioView.Instance ?? new ShowsOnAirRadioView();
+                case PageType.SpecialSelectionRadio: return SpecialSelectionRadioView.Instance ?? new SpecialSelectionRadioView();
+                case PageType.SpotlightRadio: return SpotlightRadioView.Instance ?? new SpotlightRadioView();
+                case PageType.TagsRadio: return TagsRadioView.Instance ?? new TagsRadioView();
+                case PageType.TopicRadio: return TopicRadioView.Instance ?? new TopicRadioView();
                 default: return null;
             }
         }
