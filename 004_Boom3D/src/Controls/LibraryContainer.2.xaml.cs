@@ -172,8 +172,7 @@ namespace Boom3D.Controls
 
         /// <summary>
         /// The page of a library entry, shown beside the entries. The radio and default playlist
-        /// pages are kept once made; a user playlist page is made for its title. The local radio
-        /// section shows no page while its view is not in the build.
+        /// pages are kept once made; a user playlist page is made for its title.
         /// </summary>
         private static Page GetLibraryPage(LibraryItem item)
         {
@@ -184,6 +183,7 @@ namespace Boom3D.Controls
                 case PageType.RecentlyPlayedPlaylist: return RecentlyPlayedPlaylist.Instance;
                 case PageType.MostPlayedPlaylist: return MostPlayedPlaylist.Instance;
                 case PageType.UserPlaylist: return UserPlaylist.GetInstance(item.Title);
+                case PageType.LocalRadio: return LocalRadioView.Instance ?? new LocalRadioView();
                 case PageType.FavouritesRadio: return _favouritesRadioView ??= new FavouritesRadioView();
                 case PageType.CountryRadio: return CountryRadioView.Instance ?? new CountryRadioView();
                 case PageType.PopularRadio: return PopularRadioView.Instance ?? new PopularRadioView();
@@ -193,8 +193,7 @@ namespace Boom3D.Controls
                 case PageType.SpecialSelectionRadio: return SpecialSelectionRadioView.Instance ?? new SpecialSelectionRadioView();
                 case PageType.SpotlightRadio: return SpotlightRadioView.Instance ?? new SpotlightRadioView();
                 case PageType.TagsRadio: return TagsRadioView.Instance ?? new TagsRadioView();
-                case PageType.TopicRadio: return TopicRadioView.Instance ?? new TopicRadioView();
-                default: return null;
+                default: return TopicRadioView.Instance ?? new TopicRadioView();
             }
         }
 
