@@ -22,6 +22,7 @@ namespace Boom3D.Tests
                 settings.Effects.BassValue = 3.5;
                 settings.Equalizer.SelectAllEqualizers = true;
                 settings.Player.RepeatMode = RepeatMode.All;
+                settings.Player.PlayerVolume = 0.8;
                 settings.Offer.PreviousCampaigns.Add("spring");
                 settings.UserInfo.UserId = "u1";
                 settings.WMIProperties.DriverVersion = new Version(16, 51, 4, 105);
@@ -32,6 +33,7 @@ namespace Boom3D.Tests
                 Assert.Equal(3.5, loaded.Effects.BassValue);
                 Assert.True(loaded.Equalizer.SelectAllEqualizers);
                 Assert.Equal(RepeatMode.All, loaded.Player.RepeatMode);
+                Assert.Equal(0.8, loaded.Player.PlayerVolume);
                 Assert.Equal(new[] { "spring" }, loaded.Offer.PreviousCampaigns);
                 Assert.Equal("u1", loaded.UserInfo.UserId);
                 Assert.Equal(new Version(16, 51, 4, 105), loaded.WMIProperties.DriverVersion);

@@ -12,7 +12,7 @@ namespace Foundation.Core
     /// The program's settings, in groups. Default is loaded from a JSON file under the local
     /// application-data folder and written back by Save.
     /// </summary>
-    public class Settings
+    public partial class Settings
     {
         public static readonly string DefaultFilePath = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Boom3D", "settings.json");
@@ -167,14 +167,17 @@ namespace Foundation.Core
             public bool CanShowSpeakerTypeHint { get; set; } = true;
         }
 
-        public class PlayerGroup
+        /// <summary>
+        /// The values the player and library panel bind to raise PropertyChanged.
+        /// </summary>
+        public partial class PlayerGroup : ObservableObject
         {
-            public bool IsPlayerPlaying { get; set; }
+            [ObservableProperty] private bool _isPlayerPlaying;
             public bool IsMediaPlaying { get; set; }
             public bool IsPlayPauseButtonEnabled { get; set; } = true;
-            public bool IsShuffleOn { get; set; }
+            [ObservableProperty] private bool _isShuffleOn;
             public double PlayerTime { get; set; }
-            public double PlayerVolume { get; set; } = 0.5;
+            [ObservableProperty] private double _playerVolume = 0.5;
             public int PreviousSongIndex { get; set; }
             public RepeatMode RepeatMode { get; set; }
         }
@@ -193,30 +196,30 @@ namespace Foundation.Core
             public string SelectedRadioDescription { get; set; } = "";
         }
 
-        public class PlaylistGroup
+        public partial class PlaylistGroup : ObservableObject
         {
             public int PlaylistSelectedIndex { get; set; }
-            public int DefaultPlaylistOptionsSelectedIndex { get; set; }
-            public int UserPlaylistSelectedIndex { get; set; }
+            [ObservableProperty] private int _defaultPlaylistOptionsSelectedIndex;
+            [ObservableProperty] private int _userPlaylistSelectedIndex;
             public int NewUserPlaylistIndex { get; set; }
             public int MaxCustomPlaylistSortIndex { get; set; }
-            public int CountrySelectedIndex { get; set; }
-            public int MoodsSelectedIndex { get; set; }
-            public int MusicGenreSelectedIndex { get; set; }
-            public int TopicSelectedIndex { get; set; }
-            public int ExploreRadiosSelectedIndex { get; set; }
+            [ObservableProperty] private int _countrySelectedIndex;
+            [ObservableProperty] private int _moodsSelectedIndex;
+            [ObservableProperty] private int _musicGenreSelectedIndex;
+            [ObservableProperty] private int _topicSelectedIndex;
+            [ObservableProperty] private int _exploreRadiosSelectedIndex;
             public int SearchTypeSelectedIndex { get; set; }
             public int SortPlaylistSelectedIndex { get; set; }
             public bool IsPlaylistSelected { get; set; }
             public bool NoUpcomingSongs { get; set; }
         }
 
-        public class RadioGroup
+        public partial class RadioGroup : ObservableObject
         {
-            public bool IsRadioPlaying { get; set; }
+            [ObservableProperty] private bool _isRadioPlaying;
             public bool IsRadioPlayerOpen { get; set; }
             public bool IsRadioSelected { get; set; }
-            public int RadioOptionsSelectedIndex { get; set; }
+            [ObservableProperty] private int _radioOptionsSelectedIndex;
         }
 
         public class UIGroup
