@@ -224,7 +224,7 @@ namespace Boom3D
                 }
 
                 // Incremented on every launch; RateAndReview prompts only when this equals the
-                // remote prompt count exactly.
+                // remote prompt count plus the launches a declined prompt put it off by.
                 Settings.Default.AppSettings.RatingLaunchCount++;
                 var initState = await r;
 
@@ -234,6 +234,11 @@ namespace Boom3D
                         MessageBoxButton.OK) == MessageBoxResult.OK)
                 {
                     Current.Shutdown();
+                }
+                // The store prompt needs the main window's handle, so a toast launch skips it.
+                else if (_window != null)
+                {
+                    RateAndReview();
                 }
             }
             catch (Exception exception)
@@ -249,7 +254,7 @@ namespace Boom3D
         private async void RateAndReview()
         {
             if (!Settings.Default.AppSettings.HasUserReviewed &&
-                Settings.Default.AppSettings.RatingLaunchCount == RemoteConfigService.Properties.RateAndReviewPromptCount)
+                Settings.Default.AppSettings.RatingLaunchCount == RemoteConfigService.Properties.RateAndReviewPromptCount + Settings.Default.AppSettings.RatingLaunchCountTarget)
             {
                 var storeContext = StoreContext.GetDefault();
                 var hWnd = new WindowInteropHelper(_window).Handle;

@@ -35,6 +35,7 @@ namespace Boom3D
             binder.BindSingleton<Settings>();
             binder.BindSingleton<ProgramSettings>();
             binder.BindSingleton<AudioDeviceManager>();
+            binder.BindSingleton<Audio.RemoteAudioManager>();
             binder.Bind<ILogger, FileLogger>(true);
             binder.Bind<IAnalytics, Analytics>(true);
             binder.BindSingleton<AudioEffectController>();

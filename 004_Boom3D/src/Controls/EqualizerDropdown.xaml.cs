@@ -330,6 +330,8 @@ namespace Boom3D.Controls
         {
             ListPopUp.IsOpen = false;
             IsEditable = false;
+            // SelectedIndex mirrors the list, and MainPage binds it to the saved preset index.
+            SelectedIndex = DefaultBoomPresets.SelectedIndex;
             SelectionChanged?.Invoke(sender, e);
 
             DropDownModel selectedItem = (sender as ListBox).SelectedItem as DropDownModel;
@@ -456,7 +458,8 @@ namespace Boom3D.Controls
             = DependencyProperty.Register(
                     name: "SelectedIndex",
                     propertyType: typeof(Int32),
-                    ownerType: typeof(EqualizerDropDown));
+                    ownerType: typeof(EqualizerDropDown),
+                    typeMetadata: new PropertyMetadata(0, (d, e) => ((EqualizerDropDown)d).DefaultBoomPresets.SelectedIndex = (int)e.NewValue));
 
         /// <summary>
         /// Helper property to expose selected index on the control.

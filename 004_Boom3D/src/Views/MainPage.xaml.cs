@@ -192,7 +192,8 @@ namespace Boom3D.Views
                         return;
                     
                     // Wraps around: with 5 items, index 4 goes to 0. The indicator gets the new
-                    // index.
+                    // index. The drop-down is bound to the index, so the preset is applied as a
+                    // selection in the drop-down applies it.
                     if (Settings.Default.Equalizer.EqualizerSelectedIndex < EqualizerDropDown.EQList.Items.Count - 1)
                     {
                         Settings.Default.Equalizer.EqualizerSelectedIndex++;
@@ -492,6 +493,14 @@ namespace Boom3D.Views
         {
             PlaybackDeviceList.ScrollIntoView(PlaybackDeviceList.SelectedItem);
             Keyboard.Focus(PlaybackDeviceList);
+        }
+        private void PlaybackDeviceList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            viewModel.DevicesViewModel.PlaybackDeviceSelectionCommand.Execute(null);
+        }
+        private void OutputDevices_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            viewModel.DevicesViewModel.OutputDevicesSelectionCommand.Execute(null);
         }
         private void PlaybackDevicesBtn_Click(object sender, RoutedEventArgs e)
         {
@@ -900,6 +909,31 @@ namespace Boom3D.Views
         private void AppLevelVolumeButton_Click(object sender, RoutedEventArgs e)
         {
             AppLevelVolumePopup.IsOpen = true;
+        }
+        /// <summary>
+        /// As with the wave slider, only a change made under the pointer reaches the engine: the
+        /// values bound at load leave the intensity that the current effect was started with. The
+        /// knobs raise this with their gauge as sender, the pitch slider with itself.
+        /// </summary>
+        private void EffectSlider_ValueChanged(object sender, EventArgs e)
+        {
+            double? value = sender switch
+            {
+                RadialGauge gauge when gauge.IsMouseOver => gauge.SliderValue,
+                PitchRadialSlider pitch when pitch.IsMouseOver => pitch.SliderValue,
+                _ => null
+            };
+            if (value != null)
+                viewModel.AudioEffectViewModel.UpdateIntensityCommand.Execute(value.Value);
+        }
+        private void IntensitySlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            if (IntensitySlider.IsMouseOver)
+                viewModel.AudioEffectViewModel.UpdateIntensityCommand.Execute(e.NewValue);
+        }
+        private void BassControlSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            viewModel.AudioEffectViewModel.BassSliderCommand.Execute(e.NewValue);
         }
         private void SurroundButtonObj_On3DSoundButtonPressed(object sender, EventArgs e)
         {

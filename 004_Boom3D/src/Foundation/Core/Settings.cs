@@ -120,13 +120,19 @@ namespace Foundation.Core
         }
 
         /// <summary>
-        /// Raises PropertyChanged for SelectAllEqualizers, which EqualizerDropdown.xaml binds to.
+        /// Raises PropertyChanged for SelectAllEqualizers, which EqualizerDropdown.xaml binds to,
+        /// and for EqualizerSelectedIndex, which MainPage.xaml binds the preset list to.
         /// </summary>
         public class EqualizerGroup : ObservableObject
         {
             private bool _selectAllEqualizers;
+            private int _equalizerSelectedIndex;
 
-            public int EqualizerSelectedIndex { get; set; }
+            public int EqualizerSelectedIndex
+            {
+                get => _equalizerSelectedIndex;
+                set => SetProperty(ref _equalizerSelectedIndex, value);
+            }
             public bool IsEqualizerOn { get; set; }
             public bool IsAdvanced { get; set; }
             public string SelectedEqualizerName { get; set; } = "";
