@@ -1,4 +1,5 @@
 using AudioEngine.Audio;
+using Boom3D.Store;
 using Foundation;
 using Foundation.AccountApi;
 using Foundation.Core;
