@@ -109,14 +109,18 @@ public class AccountTests
     public async Task ATrialRequestIsRefusedAndTheStoreStaysUnpaid()
     {
         var email = NewEmail();
+        await _users.SignUpAsync(email, "s3cret!", "Listener", "");
+        await _users.LoginAsync(email, "s3cret!");
         var store = new MicrosoftServices(_client);
 
         var trial = await new TelranixServices(_client, Settings.Default).AquireTrial(email, "TRIAL-KEY", new LoopbackController().RedirectUri);
+        var profile = await _users.GetUserProfileAsync();
         var token = await store.GetToken();
         var collection = await store.GetCollectionAsync("customer");
 
         Assert.False(trial.IsSuccess);
         Assert.Equal(TrialResponse.InvalidKey, trial.Response);
+        Assert.Null(profile.Value.ActivePurchase);
         Assert.True(token.IsSuccess);
         Assert.True(collection.IsSuccess);
         Assert.DoesNotContain(collection.Value.Items, item => item.IsFull);
