@@ -79,7 +79,7 @@ namespace Foundation.Core.Services
 
         public async Task<Result> ResendEmailAsync(string email)
         {
-            var reply = await _webStoreServices.ResendEmail(email) as User;
+            var reply = await _webStoreServices.ResendEmail(email);
             return reply == null || reply.Code != 0 ? Result.Failure(reply?.Code ?? NoReply) : Result.Success();
         }
 
