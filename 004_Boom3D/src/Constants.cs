@@ -6,7 +6,7 @@ namespace Boom3D
     /// Const members are copied into calling assemblies at compile time. The static readonly fields
     /// and properties are read at run time.
     /// </summary>
-    public static partial class Constants
+    public static class Constants
     {
         /// <summary>
         /// FeedbackManager posts feedback to this address.
@@ -14,6 +14,12 @@ namespace Boom3D
         public const string FeedbackUrl = "https://www.vendor.example/faq/lib/contactsupport-mailer-app.php";
 
         public const string RadioUrl = "http://service.radio.example/Pillow/";
+
+        public static string HelpUrl
+        {
+            // Built on every read, so it appends the current value of Base64DeviceInfo.
+            get { return "https://www.vendor.example/boom/help/win/" + Helpers.LibraryHelper.Base64DeviceInfo; }
+        }
 
         public static readonly string SecretKey = "YOUR_SECRET_KEY";
 

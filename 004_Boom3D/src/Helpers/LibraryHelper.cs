@@ -32,8 +32,32 @@ using Path = System.IO.Path;
 
 namespace Boom3D.Helpers
 {
-    public static partial class LibraryHelper
+    public static class LibraryHelper
     {
+        private static IStore store;
+        private static Settings settings;
+
+        /// <summary>
+        /// Both services are resolved once, on first use of this class, so they must be registered
+        /// with ServiceProvider before then.
+        /// </summary>
+        static LibraryHelper()
+        {
+            store = ServiceProvider.Get<IStore>();
+            settings = ServiceProvider.Get<Settings>();
+        }
+
+        public static string Base64DeviceInfo
+        {
+            get
+            {
+                // Packs support details into a single line of "label : value" pairs. It is rebuilt
+                // on every read, so it reflects the current license and settings.
+                var text = $"App Version : {App.StrAppVersion} Userid : {settings.UserInfo.UserId} Trial Days : {store.License.TrialDays} Purchased : {store.License.IsPurchased} Reseller : {settings.Vendor} Device Model : {settings.WMIProperties.SystemModel} OS Name : {settings.WMIProperties.OSName} OS Version : {settings.WMIProperties.OSVersion} Device Language :{App.SystemLanguageCode} Countly Id : {settings.DeviceID} Driver Version : {settings.WMIProperties.DriverVersion}";
+                return Base64Encode(text);
+            }
+        }
+
         public static DateTime FromUnixTime(double unixTimeStamp)
         {
             try
@@ -230,6 +254,12 @@ namespace Boom3D.Helpers
             return new BitmapImage(new Uri(uri, UriKind.RelativeOrAbsolute));
         }
 
+        public static bool IsInternetAvailable()
+        {
+            int Desc;
+            return NativeMethods.InternetGetConnectedState(out Desc, 0);
+        }
+
         public static bool IsInternetAvailablePrompt()
         {
             if (!IsInternetAvailable())
@@ -262,6 +292,13 @@ namespace Boom3D.Helpers
             return regex.IsMatch(email);
         }
 
+        public static ScrollViewer GetScroll(ListBox listBox)
+        {
+            // This depends on the ListBox template holding a part named "Bd" that is a Border
+            // wrapping a ScrollViewer. Any other template throws NullReferenceException.
+            return (listBox.Template.FindName("Bd", listBox) as Border).Child as ScrollViewer;
+        }
+
         public static string Base64Encode(string plainText)
         {
             // UTF-8 is used both ways, so non-ASCII text round-trips through Base64Decode and
@@ -289,10 +326,116 @@ namespace Boom3D.Helpers
             return System.Text.Encoding.UTF8.GetString(base64EncodedBytes);
         }
 
+        public static byte[] Resize(byte[] data, int width)
+        {
+            using (MemoryStream stream = new MemoryStream(data))
+            {
+                System.Drawing.Image img = System.Drawing.Image.FromStream(stream);
+                // Keeps the aspect ratio using integer maths. Multiplying before dividing limits
+                // truncation: 1920×1080 at width 480 gives 480*1080/1920 = 270.
+                int height = width * img.Height / img.Width;
+                Image thumb = img.GetThumbnailImage(width, height, null, IntPtr.Zero);
+                using (var bitmapStream = new MemoryStream())
+                {
+                    // The output is always JPEG, whatever the input format was.
+                    thumb.Save(bitmapStream, ImageFormat.Jpeg);
+                    return bitmapStream.ToArray();
+                }
+            }
+        }
+
         internal static void InternetUnavailable()
         {
             DialogBox db = new DialogBox(LocStrings.InternetNAMessageText, DialogBoxButtons.Primary, LocStrings.InternetNATitleText, LocStrings.OkGotItText, null, null);
             db.ShowDialog();
+        }
+
+        /// <summary>
+        /// Never throws for file problems; the outcome is reported through PlaylistModel.Exception.
+        /// </summary>
+        internal static async Task<PlaylistModel> GetAudioFileInfo(string file)
+        {
+            var fileName = Uri.UnescapeDataString(file); // providing "%XX" HEX escape. space = %20, '#'=%23 and etc
+            PlaylistModel playlistModel = new PlaylistModel();
+            try
+            {
+                var storeFile = await Windows.Storage.StorageFile.GetFileFromPathAsync(file);
+                if (file != null)
+                {
+                    var musicProperties = await storeFile.Properties.GetMusicPropertiesAsync();
+                    var duration = musicProperties.Duration;
+
+                    PlaylistModel iPod_file = new PlaylistModel
+                    {
+                        Title = string.IsNullOrEmpty(musicProperties.Title) ? new FileInfo(fileName).Name : musicProperties.Title,
+                        Artist = string.IsNullOrEmpty(musicProperties.Artist) ? LocStrings.UnknownArtistText : musicProperties.Artist,
+                        Album = musicProperties.Album,
+                        Year = musicProperties.Year.ToString(),
+                        Time = duration.ToString(),
+                        Comments = "",
+                        AddedTime = DateTime.Now,
+                        LastPlayedTime = new DateTime(),
+                        Source = fileName,
+                        AlbumArt = await LibraryHelper.GetThumbnailBytesAsync(storeFile),
+                        CurrentlyPlaying = false,
+                        PlayCount = 0,
+                        PlaylistContainer = ""
+                    };
+                    // This is assigned before the duration check on purpose. A zero-length file
+                    // then comes back with its tags filled in as well as the CorruptFileException
+                    // code.
+                    playlistModel = iPod_file;
+
+                    // A zero duration is treated as an unplayable file.
+                    if (duration.TotalSeconds == 0)
+                    {
+                        throw new CorruptFileException();
+                    }
+                    storeFile = null;
+                }
+
+            }
+            catch (FileNotFoundException)
+            {
+                playlistModel.Exception = ExceptionCode.FileNotFoundException;
+            }
+            catch (IOException)
+            {
+                playlistModel.Exception = ExceptionCode.IOException;
+            }
+            catch (CorruptFileException)
+            {
+                playlistModel.Exception = ExceptionCode.CorruptFileException;
+            }
+            catch (Exception)
+            {
+                // Any other failure returns an empty model carrying only the generic code. Callers
+                // check Exception rather than catching.
+                playlistModel.Exception = ExceptionCode.Exception;
+            }
+
+            return playlistModel;
+
+        }
+
+        public static async Task<byte[]> GetThumbnailBytesAsync(Windows.Storage.StorageFile file)
+        {
+            // Asks for the music-style thumbnail, typically the embedded cover art, and copies it
+            // into a byte array.
+            Windows.Storage.FileProperties.StorageItemThumbnail thumbnail = await file.GetThumbnailAsync(Windows.Storage.FileProperties.ThumbnailMode.MusicView);
+            Windows.Storage.Streams.IRandomAccessStream randomAccessStream = thumbnail;
+
+            return ReadFully(randomAccessStream.AsStream());
+        }
+
+        public static byte[] ReadFully(Stream input)
+        {
+            using (MemoryStream ms = new MemoryStream())
+            {
+                // Copies from the stream's current position to its end.
+                input.CopyTo(ms);
+                return ms.ToArray();
+            }
         }
 
         public static byte[] getJPGFromImageControl(BitmapImage bitmapImage)
@@ -311,6 +454,16 @@ namespace Boom3D.Helpers
             }
 
             return data;
+        }
+    }
+
+    /// <summary>
+    /// Used inside GetAudioFileInfo to route zero-duration files to their own error code.
+    /// </summary>
+    public class CorruptFileException : Exception
+    {
+        public CorruptFileException()
+        {
         }
     }
 }
