@@ -158,6 +158,7 @@ namespace Boom3D.Views
                 if (!viewModel.Store.License.IsExpired || viewModel.Store.License.HasJoined)
                 {
                     viewModel.IsBoomAudioOn = !viewModel.IsBoomAudioOn;
+                    viewModel.ToggleBoomCommand.Execute(null);
                     new HotkeyIndicator(9001);
                 }
             }
@@ -177,6 +178,7 @@ namespace Boom3D.Views
                         return;                    
 
                     Settings.Default.Equalizer.IsEqualizerOn = !Settings.Default.Equalizer.IsEqualizerOn;
+                    audioEffectController.InitEqualizer();
                     // The indicator is shown only when a preset other than the first is selected.
                     if (Settings.Default.Equalizer.EqualizerSelectedIndex != 0)
                         new HotkeyIndicator(9003);
