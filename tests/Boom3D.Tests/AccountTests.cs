@@ -142,7 +142,7 @@ public class AccountTests
         Assert.Equal("s-7", user.Session);
     }
 
-    sealed class NoRegistryStoreModule : IModule
+    internal sealed class NoRegistryStoreModule : IModule
     {
         public void OnLoad(IBinder binder) => binder.Bind<IStore, NoRegistryStore>(true);
 

@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using Boom3D.Services;
 using Foundation.Api;
 using Foundation.AppApi;
+using Boom3D.Helpers;
 using Foundation.Core;
 using Xunit;
 
@@ -41,6 +42,12 @@ public class WebServicesTests
     [Fact]
     public async Task FeedbackIsSentAndRecorded()
     {
+        // FeedbackViewModel sends only what LibraryHelper.IsValidEmail accepts (its helper class
+        // reads the store from the container).
+        ServiceProvider.LoadModule(new AccountTests.NoRegistryStoreModule());
+        Assert.False(Helpers.LibraryHelper.IsValidEmail("listener@mail"));
+        Assert.True(Helpers.LibraryHelper.IsValidEmail("listener@mail.example"));
+
         var client = new AppWebClient { BaseAddress = _server.BaseAddress };
         var feedback = new Dictionary<string, object>
         {
