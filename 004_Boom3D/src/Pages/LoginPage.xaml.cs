@@ -24,6 +24,7 @@ namespace Boom3D.Pages
             this.DataContext = viewModel;
 
             viewModel.AccountTypeMsg = msg;
+            Passwordtb.PasswordChanged += (s, e) => viewModel.PasswordChangedCommand.Execute(Passwordtb.Password);
 
             // Covers failed attempts. On success the ring is hidden in LoginSuccess.
             viewModel.ResponseReceived += (isSuccess) =>
