@@ -17,6 +17,8 @@ namespace Boom3D.Pages
             DataContext = viewModel;
             viewModel.Email = email;
             acctTypeMsgTb.Text = msg;
+            suPasswordtb.PasswordChanged += (s, e) => viewModel.PasswordChangedCommand.Execute(suPasswordtb.Password);
+            suCPasswordtb.PasswordChanged += (s, e) => viewModel.ConfirmPasswordChangedCommand.Execute(suCPasswordtb.Password);
         }
 
         private void TitleBar_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
