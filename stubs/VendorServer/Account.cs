@@ -70,7 +70,7 @@ internal static class Account
         {
             if (!state.Accounts.TryGetValue(Str(body, "email")?.Trim().ToLowerInvariant() ?? "", out var m))
                 return Results.Json(new { status = "NotExist" });
-            var status = m.Password != null ? "Found" : m.Source == "google" ? "ExistConfirmedGoogle" : "ExistConfirmedFacebook";
+            var status = m.Password != null ? "ExistNotConfirmed" : m.Source == "google" ? "ExistConfirmedGoogle" : "ExistConfirmedFacebook";
             return Results.Json(new { status, source = m.Source });
         });
 

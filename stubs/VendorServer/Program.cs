@@ -27,7 +27,7 @@
 //               GET profile/info/{deviceId}/{token}/{userId}/{session}. Request fields as Store/WebStoreServices.cs
 //               sends them. Refusals: HTTP 200 with {status:"0", code, reason}: 1000 missing field, 1003 unknown
 //               session, 1004 wrong password, 1005 no account, 1006 account exists, 1007 licence refused. Login -> {status:"1", statusCode:"ValidationSucceed",
-//               userid, session}; account/check -> {status:"NotExist"|"Found"|"ExistConfirmedFacebook"|
+//               userid, session}; account/check -> {status:"NotExist"|"ExistNotConfirmed"|"ExistConfirmedFacebook"|
 //               "ExistConfirmedGoogle"}; key/register -> {status:"0", statusCode:"BadRequest"} (always refused);
 //               key/unregister -> {status:"0", code:1007}; profile purchases and store collection are always empty (unpaid).
 //   Trial       POST/GET /v1/license      (Constants.BaseGDUrl) -> 403 {isSuccess:false, code:"InvalidKey"}

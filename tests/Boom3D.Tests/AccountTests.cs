@@ -64,17 +64,21 @@ public class AccountTests
     }
 
     [Fact]
-    public async Task CheckAccountSendsAnUnknownEmailToSignupAndAGoogleUserToSocialLogin()
+    public async Task CheckAccountSendsAnUnknownEmailToSignupAPasswordAccountToLoginAndAGoogleUserToSocialLogin()
     {
         var google = new SocialUser { EmailID = NewEmail(), UserID = "g-1", Name = "Listener", AccessToken = "token", SocialMediaType = SocialMediaType.GOOGLE };
 
         var unknown = await _users.GetEmailInfoAsync(NewEmail());
         var social = await _users.SocialAuthAsync(google);
         var known = await _users.GetEmailInfoAsync(google.EmailID);
+        var member = NewEmail();
+        await _users.SignUpAsync(member, "s3cret!", "Listener", "");
+        var withPassword = await _users.GetEmailInfoAsync(member);
 
         Assert.Equal(EmailStatus.NotExist, unknown.Value);
         Assert.True(social.IsSuccess);
         Assert.Equal(EmailStatus.ExistConfirmedGoogle, known.Value);
+        Assert.Equal(EmailStatus.ExistNotConfirmed, withPassword.Value);
     }
 
     [Fact]
