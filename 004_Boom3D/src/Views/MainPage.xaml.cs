@@ -346,7 +346,7 @@ namespace Boom3D.Views
                                 DialogBoxButtons.PrimarySecondary, LocStrings.PremiumFeatureText,
                                 LocStrings.BuyText, LocStrings.LaterText).ShowDialog() == DialogBoxResult.PrimaryButton)
                         {
-                            NavigationService.Navigate(new CheckAccountPage(AccountPage.Unlock));
+                            NavigationService.Navigate(new CheckAccountPage(AccountPage.CheckUnlock));
 
                         }
                         // An expired licence cannot reshape the curve: the slider goes back to its
