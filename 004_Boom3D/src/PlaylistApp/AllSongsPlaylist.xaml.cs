@@ -91,6 +91,7 @@ namespace Boom3D.PlaylistApp
         /// </summary>
         private static void OnSortPlaylistSelectedItemChanged(string newValue)
         {
+            Settings.Default.Playlist.SortPlaylistSelectedIndex = AllSongsVM.SortingOptions.IndexOf(newValue);
             PlaylistController.SortPlaylist(PlaylistController.UniquePlaylistItems);
         }
 

@@ -73,8 +73,7 @@ namespace Boom3D.PlaylistApp
         {
             if (e.NewValue != null)
             {
-                // Null selections are ignored. The chosen text is not passed on, and SortPlaylist
-                // gets only the item collection.
+                // Null selections are ignored.
                 OnSortPlaylistSelectedItemChanged((string)e.NewValue);
             }
         }
@@ -82,6 +81,7 @@ namespace Boom3D.PlaylistApp
         private static void OnSortPlaylistSelectedItemChanged(string newValue)
         {
             //Update sort method
+            Foundation.Core.Settings.Default.Playlist.SortPlaylistSelectedIndex = userPlaylistVM.SortingOptions.IndexOf(newValue);
             PlaylistController.SortPlaylist(PlaylistController.UserPlaylistItems);
         }
 
