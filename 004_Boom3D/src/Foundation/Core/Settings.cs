@@ -217,7 +217,7 @@ namespace Foundation.Core
             public int SearchTypeSelectedIndex { get; set; }
             public int SortPlaylistSelectedIndex { get; set; }
             public bool IsPlaylistSelected { get; set; }
-            public bool NoUpcomingSongs { get; set; }
+            [ObservableProperty] private bool _noUpcomingSongs;
         }
 
         public partial class RadioGroup : ObservableObject
