@@ -214,7 +214,7 @@ namespace Foundation.Core
             [ObservableProperty] private int _musicGenreSelectedIndex;
             [ObservableProperty] private int _topicSelectedIndex;
             [ObservableProperty] private int _exploreRadiosSelectedIndex;
-            public int SearchTypeSelectedIndex { get; set; }
+            [ObservableProperty] private int _searchTypeSelectedIndex;
             public int SortPlaylistSelectedIndex { get; set; }
             public bool IsPlaylistSelected { get; set; }
             [ObservableProperty] private bool _noUpcomingSongs;
