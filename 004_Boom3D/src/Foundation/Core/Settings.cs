@@ -214,10 +214,10 @@ namespace Foundation.Core
             [ObservableProperty] private int _musicGenreSelectedIndex;
             [ObservableProperty] private int _topicSelectedIndex;
             [ObservableProperty] private int _exploreRadiosSelectedIndex;
-            public int SearchTypeSelectedIndex { get; set; }
+            [ObservableProperty] private int _searchTypeSelectedIndex;
             public int SortPlaylistSelectedIndex { get; set; }
             public bool IsPlaylistSelected { get; set; }
-            public bool NoUpcomingSongs { get; set; }
+            [ObservableProperty] private bool _noUpcomingSongs;
         }
 
         public partial class RadioGroup : ObservableObject
