@@ -189,6 +189,10 @@ namespace Boom3D.Views
         {
             base.OnSourceInitialized(e);
             fileLogger.RecordEvent("OnSourceInitialized()");
+            // After the first run, a driver other than the bundled one is offered for update once
+            // start-up has finished (queued, so the splash screen has closed by then).
+            if (!Settings.Default.IsFirstRun && ServiceProvider.Get<DriverManager>().CheckUpdate())
+                Dispatcher.BeginInvoke(new Action(() => new DriverWindow(DriverAction.Install).ShowDialog()));
         }
 
         /// <summary>
