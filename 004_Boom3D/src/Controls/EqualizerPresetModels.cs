@@ -37,20 +37,10 @@ namespace Boom3D.Controls
     }
 
     /// <summary>
-    /// The 31 bands of the advanced equalizer.
+    /// The 31 bands of the advanced equalizer: the basic ten and S11-S31.
     /// </summary>
-    public class AdvancedEQValues
+    public class AdvancedEQValues : BasicEQValues
     {
-        public double S1 { get; set; }
-        public double S2 { get; set; }
-        public double S3 { get; set; }
-        public double S4 { get; set; }
-        public double S5 { get; set; }
-        public double S6 { get; set; }
-        public double S7 { get; set; }
-        public double S8 { get; set; }
-        public double S9 { get; set; }
-        public double S10 { get; set; }
         public double S11 { get; set; }
         public double S12 { get; set; }
         public double S13 { get; set; }
