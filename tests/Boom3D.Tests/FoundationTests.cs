@@ -5,6 +5,9 @@ using Foundation.Common;
 using Foundation.Core;
 using Xunit;
 
+// The tests share one static ServiceProvider, which a test disposes: no two run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Boom3D.Tests
 {
     public class FoundationTests
