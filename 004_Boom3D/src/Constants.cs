@@ -9,11 +9,22 @@ namespace Boom3D
     public static class Constants
     {
         /// <summary>
+        /// The maker's service addresses keep their path and take the scheme, host and port of the
+        /// BOOM3D_SERVER environment variable when it is set (e.g. http://127.0.0.1:5080, the stand-in
+        /// server); unset, they stay as written.
+        /// </summary>
+        private static string Server(string url)
+        {
+            string server = System.Environment.GetEnvironmentVariable("BOOM3D_SERVER");
+            return string.IsNullOrEmpty(server) ? url : server.TrimEnd('/') + url.Substring(new Uri(url).GetLeftPart(UriPartial.Authority).Length);
+        }
+
+        /// <summary>
         /// FeedbackManager posts feedback to this address.
         /// </summary>
-        public const string FeedbackUrl = "https://www.vendor.example/faq/lib/contactsupport-mailer-app.php";
+        public static string FeedbackUrl { get { return Server("https://www.vendor.example/faq/lib/contactsupport-mailer-app.php"); } }
 
-        public const string RadioUrl = "http://service.radio.example/Pillow/";
+        public static string RadioUrl { get { return Server("http://service.radio.example/Pillow/"); } }
 
         public static string HelpUrl
         {
@@ -63,11 +74,11 @@ namespace Boom3D
 
         public static readonly string PaddleId = "PaddleWin";
 
-        private static readonly string BaseTracking = "https://api.vendor.example";
+        internal static string BaseTracking { get { return Server("https://api.vendor.example"); } }
 
-        public static readonly string BaseLoginUrl = "https://login.vendor.example/";
+        public static string BaseLoginUrl { get { return Server("https://login.vendor.example/"); } }
 
-        public static readonly string StoreBaseUrl = "https://www.vendor.example/store";
+        public static string StoreBaseUrl { get { return Server("https://www.vendor.example/store"); } }
 
         public static string Environment = "PRODUCTION";
 
@@ -101,7 +112,7 @@ namespace Boom3D
         /// <summary>
         /// Partner trial service; TelranixServices appends v1/license.
         /// </summary>
-        public static readonly string BaseGDUrl = "https://partner.vendor.example/";
+        public static string BaseGDUrl { get { return Server("https://partner.vendor.example/"); } }
 
         // Older offer and launch reports (Track).
         public static string OfferNotificationUrl { get { return BaseTracking + "/wininappoffer/checkinappoffer"; } }

@@ -58,7 +58,7 @@ namespace Boom3D
             }
             else
             {
-                return Result.Failure((int)res.StatusCode, res.ReasonPhrase, res.Error);
+                return Result.Failure((int)res.StatusCode.GetValueOrDefault(), res.ReasonPhrase, res.Error);
             }
         }
 
@@ -97,7 +97,7 @@ namespace Boom3D
             }
             else
             {
-                return Result.Failure((int)res.StatusCode, res.ReasonPhrase, res.Error);
+                return Result.Failure((int)res.StatusCode.GetValueOrDefault(), res.ReasonPhrase, res.Error);
             }
         }
     }

@@ -116,7 +116,7 @@ internal static class Account
     static IResult Refuse(int code, string reason) =>
         Results.Json(new { status = "0", code, reason });
 
-    static IResult Page(string text) =>
+    internal static IResult Page(string text) =>
         Results.Content($"<!DOCTYPE html><html><body><p>{System.Net.WebUtility.HtmlEncode(text)}</p></body></html>", "text/html");
 
     static string Str(JsonObject body, string key) => body?[key]?.ToString();

@@ -35,13 +35,16 @@ internal static class AppServices
             return Results.Json(new { status = "1", reason = "sent" });
         });
 
-        app.MapPost("/wininappoffer/checkinappoffer_v2", (OfferRequest request) =>
-            Results.Json(new { notifications = Matching(offers, request).ToList() }));
+        app.MapPost("/wininappoffer/checkinappoffer_v2", (OfferRequest request, HttpRequest http) =>
+            Results.Json(new { notifications = Matching(offers, request, $"{http.Scheme}://{http.Host}").ToList() }));
+
+        // The page a General offer's button opens (its cta_url in data/offers.json).
+        app.MapGet("/news", () => Account.Page("New radio stations are in the radio tab."));
 
         app.MapPost("/wininappoffer/checkinappoffer", () =>
         {
             // The older client sends no app state: it gets the first offer for trial users.
-            var n = Matching(offers, new OfferRequest(null, "trial", 0, 0, null)).FirstOrDefault();
+            var n = Matching(offers, new OfferRequest(null, "trial", 0, 0, null), "").FirstOrDefault();
             return n is null
                 ? Results.Json(new { OfferAvailable = 0 })
                 : Results.Json(new { OfferAvailable = 1, InvokeAfter = 120, OfferTitle = (string)n["title"], OfferCoupon = (string)n["coupon_code"], OfferDesc = (string)n["description"] });
@@ -102,9 +105,9 @@ internal static class AppServices
 
     /// <summary>
     /// Offers for the app state (purchased, trial, trialextended, expired), trial day and country, each shown a few
-    /// minutes from now.
+    /// minutes from now. A cta_url that is a path is made an address on this server (host).
     /// </summary>
-    static IEnumerable<JsonObject> Matching(Offer[] offers, OfferRequest request) =>
+    static IEnumerable<JsonObject> Matching(Offer[] offers, OfferRequest request, string host) =>
         offers.Where(o => o.UserTypes.Contains(request.User_type ?? "", StringComparer.OrdinalIgnoreCase)
                        && request.Trial_day >= o.MinTrialDay && request.Trial_day <= o.MaxTrialDay
                        && (o.Countries.Length == 0 || o.Countries.Contains(request.Country ?? "", StringComparer.OrdinalIgnoreCase)))
@@ -112,6 +115,8 @@ internal static class AppServices
               {
                   var n = o.Notification.DeepClone().AsObject();
                   n["preferredDisplayTime"] = DateTime.Now.AddMinutes(o.DelayMinutes).ToString("yyyy-MM-ddTHH:mm:ss");
+                  if ((string)n["cta_url"] is { } url && url.StartsWith('/'))
+                      n["cta_url"] = host + url;
                   return n;
               });
 

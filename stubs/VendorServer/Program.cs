@@ -1,6 +1,6 @@
 // Stand-in for the maker's web services (radio catalogue, account, licence, trial, store, update, offers, feedback,
-// tracking, remote config), which can't be had. One loopback server answers for all of their hosts; a client is
-// pointed at it by the base address its creator passes (the Constants.cs hosts are the default).
+// tracking, remote config), which can't be had. One loopback server answers for all of their hosts; the program is
+// pointed at it by the BOOM3D_SERVER environment variable (see Constants.cs), a test client also by a base address.
 //
 //   dotnet run --project stubs/VendorServer -- --urls http://127.0.0.1:5080
 //
@@ -11,6 +11,7 @@
 //                    trial_day, expired_day, ...} -> {notifications:[...]} from data/offers.json
 //               POST /wininappoffer/checkinappoffer                  (Constants.OfferNotificationUrl, older Track.cs)
 //                    -> {OfferAvailable, InvokeAfter, OfferTitle, OfferCoupon, OfferDesc}
+//               GET  /news                                           the page a General offer's cta_url opens
 //   Update      POST /app/update          UpdateArgs -> UpdateResponse {isUpdateAvailable, appVersionAvailable,
 //                    downloadURL, releaseNotes, isNetUpdateRequired} against data/version.json; 400 on a bad version
 //               GET  /app/update/download/{version}                 placeholder installer bytes

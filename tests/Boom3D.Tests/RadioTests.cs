@@ -18,11 +18,31 @@ namespace Boom3D.Tests
     [Collection("VendorServer")]
     public class RadioCatalogueTests
     {
+        private readonly VendorServerFixture _server;
         private readonly RadioService _service;
 
         public RadioCatalogueTests(VendorServerFixture server)
         {
+            _server = server;
             _service = new RadioService(new Uri(server.BaseAddress, "Pillow/").ToString());
+        }
+
+        [Fact]
+        public async Task ServiceTheProgramBuilds_ReachesTheServerThatBoom3DServerNames()
+        {
+            string before = Environment.GetEnvironmentVariable("BOOM3D_SERVER");
+            Environment.SetEnvironmentVariable("BOOM3D_SERVER", _server.BaseAddress.ToString());
+            try
+            {
+                var popular = await ServiceProvider.Get<RadioService>().GetPopularRadios(1);
+
+                Assert.True(popular.IsSuccess);
+                Assert.Equal("neon-waves", popular.Value.Body.Content[0].Permalink);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("BOOM3D_SERVER", before);
+            }
         }
 
         [Fact]

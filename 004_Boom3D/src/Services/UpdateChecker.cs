@@ -63,8 +63,8 @@ namespace Boom3D.Services
             else
             {
                 // ReasonPhrase is asserted non-null; the status code is passed as its integer
-                // value, e.g. 200 when there is simply no update.
-                return Result<UpdateResponse>.Failure((int)response.StatusCode, response.ReasonPhrase!, response.Error);
+                // value, e.g. 200 when there is simply no update, 0 when no reply came.
+                return Result<UpdateResponse>.Failure((int)response.StatusCode.GetValueOrDefault(), response.ReasonPhrase!, response.Error);
             }
         }
     }

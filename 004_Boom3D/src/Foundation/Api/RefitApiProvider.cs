@@ -12,7 +12,7 @@ namespace Foundation.Api
     /// </summary>
     public class RefitApiProvider : IApiProvider, IAppApiProvider
     {
-        public const string DefaultBaseAddress = "https://api.vendor.example/";
+        public static string DefaultBaseAddress => Boom3D.Constants.BaseTracking + "/";
 
         private static readonly RefitSettings _refitSettings = new RefitSettings(new NewtonsoftJsonContentSerializer());
         private readonly HttpClient _httpClient;
