@@ -54,8 +54,6 @@ namespace Boom3D.Views
                         break;
                 }
             };
-            // Position is applied before the first Show so the window appears in place.
-            SetWindowLocation();
             Navigating += OnNavigating;
             fileLogger.RecordEvent("MainWindow()");
             if (!Settings.Default.IsFirstRun)
@@ -66,6 +64,9 @@ namespace Boom3D.Views
             {
                 this.NavigationService.Navigate(new OnBoardViews.WelcomeView());
             }
+            // Position is applied after the page has set the window's size, which the on-screen
+            // check needs, and before the first Show so the window appears in place.
+            SetWindowLocation();
             // In tray mode the window is shown once and hidden at once, so it has gone through its
             // first show while staying out of sight.
             if (!App.CmdOptions.Tray)
