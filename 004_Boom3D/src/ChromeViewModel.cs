@@ -54,6 +54,7 @@ namespace Boom3D
                             if (result.IsSuccess)
                             {
                                 TempSettings.Default.IsDataSent = true;
+                                TempSettings.Default.Save();
                             }
                         }
                     }
