@@ -184,7 +184,8 @@ namespace Boom3D
         private void Feedback()
         {
             IsFeedbackPopupOpen = !IsFeedbackPopupOpen;
-            IsFeedbackPanelVisibile = !IsFeedbackPanelVisibile;
+            // The form shows with every opening; on closing, the popup setter has hidden it.
+            IsFeedbackPanelVisibile = IsFeedbackPopupOpen;
         }
     }
 }

@@ -65,6 +65,32 @@ public class WebServicesTests
     }
 
     [Fact]
+    public void FeedbackFormShowsOnEveryOpeningOfThePopup()
+    {
+        // The title bar's feedback button runs FeedbackCommand of the view model MainPage takes
+        // from the ServiceLocator.
+        try
+        {
+            ServiceProvider.LoadModule(new CoreModule());
+            ServiceProvider.LoadModule(new ViewModelModule());
+            ServiceProvider.LoadModule(new AccountTests.NoRegistryStoreModule());
+            var feedback = new ServiceLocator().FeedbackViewModel;
+
+            feedback.FeedbackCommand.Execute(null);
+            feedback.FeedbackCommand.Execute(null);
+            Assert.False(feedback.IsFeedbackPopupOpen);
+            feedback.FeedbackCommand.Execute(null);
+
+            Assert.True(feedback.IsFeedbackPopupOpen);
+            Assert.True(feedback.IsFeedbackPanelVisibile);
+        }
+        finally
+        {
+            ServiceProvider.Dispose();
+        }
+    }
+
+    [Fact]
     public async Task InstallIsAuthenticatedOnceAndLaunchesAreCounted()
     {
         var trackingApi = new RefitApiProvider(_server.BaseAddress).GetTrackingApi();
