@@ -1,3 +1,5 @@
+using Boom3D.Controls;
+using Boom3D.Data;
 using Foundation.Core;
 using Loc;
 using System.Windows;
@@ -72,8 +74,8 @@ namespace Boom3D.Views
         }
 
         /// <summary>
-        /// Ids 9001, 9002 and 9003 toggle Boom, 3D surround and the equalizer. Ids 1 to 24 are
-        /// built-in presets, and any other id is a custom preset.
+        /// Ids 9001, 9002 and 9003 toggle Boom, 3D surround and the equalizer. Any other id is the
+        /// preset's position in the drop-down, see IsBuiltInPreset.
         /// </summary>
         ImageSource GetImageById(int id)
         {
@@ -106,9 +108,9 @@ namespace Boom3D.Views
             }
             else if (id == 9003)
             {
-                // Indices below 24 are built-in presets with their own icons; higher ones share
+                // Windows and the built-in presets have their own icons; the user's presets share
                 // the custom icon.
-                if (Settings.Default.Equalizer.EqualizerSelectedIndex < 24)
+                if (IsBuiltInPreset(Settings.Default.Equalizer.EqualizerSelectedIndex))
                     image = GetImage($"{Settings.Default.Equalizer.SelectedEqualizerName}_{Settings.Default.Equalizer.IsEqualizerOn.ToString().ToLower()}");
                 else
                     image = GetImage($"custom_preset_{Settings.Default.Equalizer.IsEqualizerOn.ToString().ToLower()}");
@@ -117,7 +119,7 @@ namespace Boom3D.Views
                 else
                     HintText.Text = "Equalizer " + LocStrings.OffText;
             }
-            else if (id >= 1 && id <= 24)
+            else if (IsBuiltInPreset(id))
             {
                 image = GetImage(GenerateDefaultImageName());
                 HintText.Text = Settings.Default.Equalizer.SelectedEqualizerName;
@@ -142,6 +144,16 @@ namespace Boom3D.Views
         private static BitmapImage GetImage(string title)
         {
             return new BitmapImage(new Uri($"/Assets/HotkeyIcons/{title}.png", UriKind.RelativeOrAbsolute));
+        }
+
+        /// <summary>
+        /// The drop-down (DropDownItemsViewModel) lists the user's presets from the Equalizer table
+        /// first, then Windows and the built-in presets, so every position from the number of user
+        /// presets on is one of the latter.
+        /// </summary>
+        private static bool IsBuiltInPreset(int index)
+        {
+            return index >= (DataAccess.GetDataByQuery<DropDownModel>("SELECT * FROM Equalizer")?.Count ?? 0);
         }
 
         private static string GenerateCustomImageName()
