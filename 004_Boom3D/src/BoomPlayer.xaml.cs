@@ -64,9 +64,9 @@ namespace Boom3D
         /// </summary>
         public int selectedSongIndex = -1;
         RadioHelper radioHelper;
-        public string CurrentTimeText { get; set; } = "00:00";
+        [ObservableProperty] string currentTimeText = "00:00";
         public TimeSpan TotalTime { get; set; }
-        public string TotalTimeText { get; set; }
+        [ObservableProperty] string totalTimeText;
 
         DispatcherTimer _sleepTimer;
 
@@ -123,6 +123,7 @@ namespace Boom3D
             _audioPlayer.BufferingStarted += _audioPlayer_BufferingStarted;
             _audioPlayer.BufferingEnded += _audioPlayer_BufferingEnded;
             _audioPlayer.MediaPlaying += _audioPlayer_MediaPlaying;
+            _audioPlayer.MediaOpened += _audioPlayer_MediaOpened;
             _audioPlayer.MediaEnded += _audioPlayer_MediaEnded;
             _audioPlayer.MediaFailed += _audioPlayer_MediaFailed;
             _audioPlayer.NextButtonPressed += _audioPlayer_NextButtonPressed;
@@ -369,6 +370,32 @@ namespace Boom3D
             var seconds = _audioPlayer.PlayerData.CurrentPosition.TotalMilliseconds;
             Settings.Default.Player.PlayerTime = seconds;
             ProgressSlider.SelectionEnd = seconds;
+            ShowPlayerTimes();
+        }
+
+        /// <summary>
+        /// Raised on the player's own thread once a file or stream is opened, with PlayerData
+        /// already holding its duration.
+        /// </summary>
+        private void _audioPlayer_MediaOpened(Windows.Media.Playback.MediaPlayer sender, object args)
+        {
+            Application.Current.Dispatcher.Invoke(ShowPlayerTimes);
+        }
+
+        /// <summary>
+        /// The seek bar runs in milliseconds, the unit Seek takes; the times read mm:ss.
+        /// </summary>
+        private void ShowPlayerTimes()
+        {
+            var data = _audioPlayer.PlayerData;
+            if (data == null)
+            {
+                return;
+            }
+            ProgressSlider.Maximum = data.AudioDuration.TotalMilliseconds;
+            ProgressSlider.Value = data.CurrentPosition.TotalMilliseconds;
+            CurrentTimeText = data.CurrentPosition.ToString(@"mm\:ss");
+            TotalTimeText = data.AudioDuration.ToString(@"mm\:ss");
         }
 
         private void InitCommands()
