@@ -1876,9 +1876,12 @@ namespace Boom3D
 
         }
 
+        /// <summary>
+        /// Shows the saved repeat mode: unchecked Off, checked All, indeterminate One.
+        /// </summary>
         private void CheckBox_Loaded(object sender, RoutedEventArgs e)
         {
-
+            cb.IsChecked = Settings.Default.Player.RepeatMode == Foundation.Core.RepeatMode.Off ? false : Settings.Default.Player.RepeatMode == Foundation.Core.RepeatMode.All ? true : null;
         }
 
         private void PlayPauseButton_IsOnChanged(object sender, EventArgs e)
@@ -1935,12 +1938,14 @@ namespace Boom3D
         }
 
         /// <summary>
-        /// Acts only when the current index is the playlist's last, which also holds for index -1
-        /// with an empty playlist. Repeat Off empties Next From. Repeat All appends the whole
-        /// playlist after what is queued.
+        /// Each click steps the repeat mode Off, All, One as the three-state box goes unchecked,
+        /// checked, indeterminate. The queue then changes only when the current index is the
+        /// playlist's last, which also holds for index -1 with an empty playlist. Repeat Off
+        /// empties Next From. Repeat All appends the whole playlist after what is queued.
         /// </summary>
         private async void Cb_Click(object sender, RoutedEventArgs e)
         {
+            Settings.Default.Player.RepeatMode = cb.IsChecked == false ? Foundation.Core.RepeatMode.Off : cb.IsChecked == true ? Foundation.Core.RepeatMode.All : Foundation.Core.RepeatMode.One;
             if (selectedSongIndex == (CurrentlyPlayingPlaylist.Count - 1))
             {
                 if (Settings.Default.Player.RepeatMode == Foundation.Core.RepeatMode.Off)
