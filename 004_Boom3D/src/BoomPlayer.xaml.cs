@@ -2091,15 +2091,16 @@ namespace Boom3D
             PlayUpNextSong(item);
         }
         /// <summary>
-        /// Up Next entries are matched to the library by Source; SingleOrDefault throws if two
-        /// library songs share a source. The entry is removed from Up Next and the stored table is
-        /// rewritten whether or not the song played.
+        /// Up Next entries are copies holding the library row's Id, so they are matched back by Id,
+        /// as PlayNext does; a song that is also in a user playlist has a row of its own there. The
+        /// entry is removed from Up Next and the stored table is rewritten whether or not the song
+        /// played.
         /// </summary>
         private async void PlayUpNextSong(PlaylistApp.UpNextBoomPlaylistModel item)
         {
             LoadSongCallType = LoadSongFuncCallType.Manual;
             var playlist = PlaylistController.AllSongsPlaylistItems;
-            var selectedSong = playlist.Where(s => s.Source == item.Source).SingleOrDefault();
+            var selectedSong = playlist.Where(s => s.Id == item.Id).SingleOrDefault();
             string tempForPlayAudio = null;
             bool FileIsNull = false;
             if (selectedSong == null)
