@@ -47,7 +47,7 @@ namespace Boom3D
         /// library by Id or Source.
         /// </summary>
         public ObservableCollection<PlaylistApp.UpNextBoomPlaylistModel> UpNextPlaylist { get; set; } = new ObservableCollection<PlaylistApp.UpNextBoomPlaylistModel>();
-        public ObservableCollection<PlaylistApp.PlaylistModel> NextFromPlaylist { get; set; } = new ObservableCollection<PlaylistApp.PlaylistModel>();
+        [ObservableProperty] ObservableCollection<PlaylistApp.PlaylistModel> nextFromPlaylist = new ObservableCollection<PlaylistApp.PlaylistModel>();
         /// <summary>
         /// selectedSongIndex and the saved PreviousSongIndex are positions in this collection.
         /// </summary>
