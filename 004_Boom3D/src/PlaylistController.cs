@@ -57,6 +57,12 @@ namespace Boom3D
         /// </summary>
         public static readonly ObservableCollection<LibraryItem> CustomPlaylists = new ObservableCollection<LibraryItem>();
 
+        /// <summary>
+        /// One above the highest Id in CustomPlaylists (1 when there is none), so a new playlist
+        /// never shares an Id with a loaded one even when deletions left gaps, e.g. 1, 2, 4 give 5.
+        /// </summary>
+        public static int NewCustomPlaylistId() => CustomPlaylists.Select(p => p.Id).DefaultIfEmpty().Max() + 1;
+
         private PlaylistController()
         {
 

@@ -92,5 +92,19 @@ namespace Boom3D.Tests
             Assert.Equal(new[] { "Bravo" }, Titles(PlaylistController.LoadUserPlaylist("Roadside")));
             Assert.Empty(PlaylistController.LoadUserPlaylist("Road"));
         }
+
+        [Fact]
+        public void NewPlaylistId_MatchesNoPlaylistLoadedAfterADeletion()
+        {
+            foreach (var title in new[] { "Road", "Gym", "Drive" })
+            {
+                UserPlaylistDataAccess.Instance.AddRow(title);
+            }
+            UserPlaylistDataAccess.Instance.RemoveRow("Road");
+            // Loaded and numbered as LibraryContainer.InitCollections does at start.
+            UserPlaylistDataAccess.Instance.AddUserPlaylistsToCollection(PlaylistController.CustomPlaylists);
+
+            Assert.DoesNotContain(PlaylistController.NewCustomPlaylistId(), PlaylistController.CustomPlaylists.Select(p => p.Id));
+        }
     }
 }

@@ -361,8 +361,8 @@ namespace Boom3D.Controls
         }
 
         /// <summary>
-        /// Id for the next created playlist. It is -1 until InitCollections sets it to the number
-        /// of loaded playlists, then goes up by one per creation. Being static, it is shared by all
+        /// Id for the next created playlist. It is -1 until InitCollections sets it one above the
+        /// highest loaded Id, then goes up by one per creation. Being static, it is shared by all
         /// instances.
         /// </summary>
         public static int UniqueID { get; set; } = -1;
@@ -730,8 +730,8 @@ namespace Boom3D.Controls
             ViewInUserPlaylist = new ObservableCollection<LibraryItem>();
 
             UserPlaylistDataAccess.Instance.AddUserPlaylistsToCollection(PlaylistController.CustomPlaylists);
-            // Must follow loading so that new Ids start at the number of loaded playlists.
-            UniqueID = PlaylistController.CustomPlaylists.Count();
+            // Must follow loading so that new Ids start above the loaded ones.
+            UniqueID = PlaylistController.NewCustomPlaylistId();
         }
     }
 }
