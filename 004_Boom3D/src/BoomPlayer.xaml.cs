@@ -47,7 +47,7 @@ namespace Boom3D
         /// library by Id or Source.
         /// </summary>
         public ObservableCollection<PlaylistApp.UpNextBoomPlaylistModel> UpNextPlaylist { get; set; } = new ObservableCollection<PlaylistApp.UpNextBoomPlaylistModel>();
-        public ObservableCollection<PlaylistApp.PlaylistModel> NextFromPlaylist { get; set; } = new ObservableCollection<PlaylistApp.PlaylistModel>();
+        [ObservableProperty] ObservableCollection<PlaylistApp.PlaylistModel> nextFromPlaylist = new ObservableCollection<PlaylistApp.PlaylistModel>();
         /// <summary>
         /// selectedSongIndex and the saved PreviousSongIndex are positions in this collection.
         /// </summary>
@@ -64,9 +64,9 @@ namespace Boom3D
         /// </summary>
         public int selectedSongIndex = -1;
         RadioHelper radioHelper;
-        public string CurrentTimeText { get; set; } = "00:00";
+        [ObservableProperty] string currentTimeText = "00:00";
         public TimeSpan TotalTime { get; set; }
-        public string TotalTimeText { get; set; }
+        [ObservableProperty] string totalTimeText;
 
         DispatcherTimer _sleepTimer;
 
@@ -123,6 +123,7 @@ namespace Boom3D
             _audioPlayer.BufferingStarted += _audioPlayer_BufferingStarted;
             _audioPlayer.BufferingEnded += _audioPlayer_BufferingEnded;
             _audioPlayer.MediaPlaying += _audioPlayer_MediaPlaying;
+            _audioPlayer.MediaOpened += _audioPlayer_MediaOpened;
             _audioPlayer.MediaEnded += _audioPlayer_MediaEnded;
             _audioPlayer.MediaFailed += _audioPlayer_MediaFailed;
             _audioPlayer.NextButtonPressed += _audioPlayer_NextButtonPressed;
@@ -369,6 +370,32 @@ namespace Boom3D
             var seconds = _audioPlayer.PlayerData.CurrentPosition.TotalMilliseconds;
             Settings.Default.Player.PlayerTime = seconds;
             ProgressSlider.SelectionEnd = seconds;
+            ShowPlayerTimes();
+        }
+
+        /// <summary>
+        /// Raised on the player's own thread once a file or stream is opened, with PlayerData
+        /// already holding its duration.
+        /// </summary>
+        private void _audioPlayer_MediaOpened(Windows.Media.Playback.MediaPlayer sender, object args)
+        {
+            Application.Current.Dispatcher.Invoke(ShowPlayerTimes);
+        }
+
+        /// <summary>
+        /// The seek bar runs in milliseconds, the unit Seek takes; the times read mm:ss.
+        /// </summary>
+        private void ShowPlayerTimes()
+        {
+            var data = _audioPlayer.PlayerData;
+            if (data == null)
+            {
+                return;
+            }
+            ProgressSlider.Maximum = data.AudioDuration.TotalMilliseconds;
+            ProgressSlider.Value = data.CurrentPosition.TotalMilliseconds;
+            CurrentTimeText = data.CurrentPosition.ToString(@"mm\:ss");
+            TotalTimeText = data.AudioDuration.ToString(@"mm\:ss");
         }
 
         private void InitCommands()
@@ -1849,9 +1876,12 @@ namespace Boom3D
 
         }
 
+        /// <summary>
+        /// Shows the saved repeat mode: unchecked Off, checked All, indeterminate One.
+        /// </summary>
         private void CheckBox_Loaded(object sender, RoutedEventArgs e)
         {
-
+            cb.IsChecked = Settings.Default.Player.RepeatMode == Foundation.Core.RepeatMode.Off ? false : Settings.Default.Player.RepeatMode == Foundation.Core.RepeatMode.All ? true : null;
         }
 
         private void PlayPauseButton_IsOnChanged(object sender, EventArgs e)
@@ -1908,12 +1938,14 @@ namespace Boom3D
         }
 
         /// <summary>
-        /// Acts only when the current index is the playlist's last, which also holds for index -1
-        /// with an empty playlist. Repeat Off empties Next From. Repeat All appends the whole
-        /// playlist after what is queued.
+        /// Each click steps the repeat mode Off, All, One as the three-state box goes unchecked,
+        /// checked, indeterminate. The queue then changes only when the current index is the
+        /// playlist's last, which also holds for index -1 with an empty playlist. Repeat Off
+        /// empties Next From. Repeat All appends the whole playlist after what is queued.
         /// </summary>
         private async void Cb_Click(object sender, RoutedEventArgs e)
         {
+            Settings.Default.Player.RepeatMode = cb.IsChecked == false ? Foundation.Core.RepeatMode.Off : cb.IsChecked == true ? Foundation.Core.RepeatMode.All : Foundation.Core.RepeatMode.One;
             if (selectedSongIndex == (CurrentlyPlayingPlaylist.Count - 1))
             {
                 if (Settings.Default.Player.RepeatMode == Foundation.Core.RepeatMode.Off)
@@ -2059,15 +2091,16 @@ namespace Boom3D
             PlayUpNextSong(item);
         }
         /// <summary>
-        /// Up Next entries are matched to the library by Source; SingleOrDefault throws if two
-        /// library songs share a source. The entry is removed from Up Next and the stored table is
-        /// rewritten whether or not the song played.
+        /// Up Next entries are copies holding the library row's Id, so they are matched back by Id,
+        /// as PlayNext does; a song that is also in a user playlist has a row of its own there. The
+        /// entry is removed from Up Next and the stored table is rewritten whether or not the song
+        /// played.
         /// </summary>
         private async void PlayUpNextSong(PlaylistApp.UpNextBoomPlaylistModel item)
         {
             LoadSongCallType = LoadSongFuncCallType.Manual;
             var playlist = PlaylistController.AllSongsPlaylistItems;
-            var selectedSong = playlist.Where(s => s.Source == item.Source).SingleOrDefault();
+            var selectedSong = playlist.Where(s => s.Id == item.Id).SingleOrDefault();
             string tempForPlayAudio = null;
             bool FileIsNull = false;
             if (selectedSong == null)
