@@ -86,9 +86,11 @@ namespace Boom3D.Controls
         }
 
         /// <summary>
-        /// Dependency property for enabling the trial overlay.
+        /// Dependency property for enabling the trial overlay. The overlay starts hidden, as the
+        /// default false is never reported as a change.
         /// </summary>
-        public static readonly DependencyProperty TrialOverlayEnabledProperty = DependencyProperty.Register("TrialOverlayEnabled", typeof(bool), typeof(RadialSliderButton), new PropertyMetadata(false));
+        public static readonly DependencyProperty TrialOverlayEnabledProperty = DependencyProperty.Register("TrialOverlayEnabled", typeof(bool), typeof(RadialSliderButton),
+            new PropertyMetadata(false, (d, e) => ((RadialSliderButton)d).OnTrialEnabledChanged((bool)e.NewValue, (bool)e.OldValue)));
         public bool TrialOverlayEnabled
         {
             get { return (bool)this.GetValue(TrialOverlayEnabledProperty); }
