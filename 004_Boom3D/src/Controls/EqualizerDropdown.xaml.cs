@@ -518,13 +518,15 @@ namespace Boom3D.Controls
         }
 
         /// <summary>
-        /// Hiding the box always ends edit mode. Showing it leaves IsEditable as it is.
+        /// Hiding the box always ends edit mode. Showing it leaves IsEditable as it is, and opens
+        /// the popup that holds the box.
         /// </summary>
         public void EditBoxVisibility(bool isTrue)
         {
             if (isTrue)
             {
                 EditBoxPanel.Visibility = Visibility.Visible;
+                ListPopUp.IsOpen = true;
             }
             else
             {

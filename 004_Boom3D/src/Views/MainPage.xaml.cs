@@ -573,7 +573,8 @@ namespace Boom3D.Views
 
         /// <summary>
         /// Reloads the sliders from the selected preset and clears IsAllowedToChange, so the next
-        /// edit past the limit prompts again.
+        /// edit past the limit prompts again. Clearing IsSliderValueChanged first makes the reload
+        /// read the stored preset, and through the drop-down's IsEditable binding closes the title box.
         /// </summary>
         internal void CancelEqualizerChange()
         {
@@ -581,6 +582,7 @@ namespace Boom3D.Views
 
             DynamicWaveSlider.SliderValue = 0;
             IsAllowedToChange = false;
+            Equalizers.IsSliderValueChanged = false;
             DropDownModel selectedItem = EqualizerDropDown.EQList.SelectedItem as DropDownModel;
             Equalizers.UpdateSliderValues(selectedItem);
             audioEffectController.SetEqualizerEffect();
