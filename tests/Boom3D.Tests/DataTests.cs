@@ -88,6 +88,30 @@ namespace Boom3D.Tests
         }
 
         [Fact]
+        public void EqualizerPreset_ReorderedHiddenAndDeletedStaySoWhenLoadedAgain()
+        {
+            var equalizer = EqualizerDataAccess.Instance;
+            foreach (var title in new[] { "Studio", "Car", "Night" })
+            {
+                equalizer.AddRow(1025, title, Bands(0));
+                equalizer.IncrementCustomSortIndex(title);
+            }
+
+            // The edit list's copy: Night, Car, Studio, then the default and built-in presets.
+            var presets = new DropDownItemsViewModel(false).EQPresets;
+            presets.Move(2, 0);
+            equalizer.UpdateCustomSortIndex(presets);
+            var car = presets.Single(p => p.Title == "Car");
+            car.IsHidden = true;
+            equalizer.UpdateIsHidden(car.Title, car.IsHidden);
+            Assert.Equal(1, equalizer.DeleteRow("Night"));
+
+            var loaded = new DropDownItemsViewModel(false).EQPresets;
+            Assert.Equal(new[] { "Studio", "Car", Constants.DefualtPresetTitle, "Music" }, loaded.Take(4).Select(p => p.Title));
+            Assert.Equal(new[] { false, true, false }, loaded.Take(3).Select(p => p.IsHidden));
+        }
+
+        [Fact]
         public void AutomaticEQ_AddsAndUpdatesThePresetOfAnApplication()
         {
             var automaticEQ = AutomaticEQDataAccess.Instance;

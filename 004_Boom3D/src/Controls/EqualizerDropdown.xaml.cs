@@ -133,6 +133,9 @@ namespace Boom3D.Controls
                 ShowDragAdorner = true,
             };
             EditBoomPresets.DragEnter += OnListViewDragEnter;
+            // Added after the drag manager's own Drop handler, which moves the item and marks the
+            // event handled, so this one sees the new order.
+            EditBoomPresets.AddHandler(DropEvent, new DragEventHandler(BoomPresetItem_ItemUpdated), true);
         }
 
         /// <summary>
@@ -601,16 +604,18 @@ namespace Boom3D.Controls
         }
 
         /// <summary>
-        /// The selection is restored one place earlier when the current preset sorts at or after
-        /// the deleted one. If the deleted preset was the selected one, matched by EQIndex,
-        /// selection falls back to the first preset.
+        /// The preset's row is deleted from the store. The selection is restored one place earlier
+        /// when the current preset stands at or after the deleted one; the edit list holds the
+        /// presets in the same order as the preset list. If the deleted preset was the selected
+        /// one, matched by EQIndex, selection falls back to the first preset.
         /// </summary>
         private void BoomPresetItem_ItemDeleted(object sender, RoutedEventArgs e)
         {
             DropDownModel currentItem = DefaultBoomPresets.SelectedItem as DropDownModel;
             DropDownModel updateItem = (sender as Control).DataContext as DropDownModel;
 
-            UpdateItems(currentItem.CustomSortIndex >= updateItem.CustomSortIndex);
+            EqualizerDataAccess.Instance.DeleteRow(updateItem.Title);
+            UpdateItems(DefaultBoomPresets.SelectedIndex >= EditBoomPresets.Items.IndexOf(updateItem));
             UpdateEditListButton();
 
             if (DefaultBoomPresets.SelectedIndex < 0 || (currentItem.EQIndex == updateItem.EQIndex))
@@ -637,11 +642,21 @@ namespace Boom3D.Controls
         }
 
         /// <summary>
-        /// Rebuilds the lists after an edit, then reports the still-selected preset.
+        /// Runs after a drag in the edit list: the order the presets were dragged into is stored,
+        /// the lists are rebuilt from the store, then the still-selected preset is reported. A
+        /// selected user preset stays selected at its new place among the user presets, which come
+        /// first in the lists.
         /// </summary>
         private void BoomPresetItem_ItemUpdated(object sender, RoutedEventArgs e)
         {
-            UpdateItems();
+            List<DropDownModel> presets = EditBoomPresets.Items.Cast<DropDownModel>().ToList();
+            EqualizerDataAccess.Instance.UpdateCustomSortIndex(presets);
+
+            DropDownModel selectedItem = DefaultBoomPresets.SelectedItem as DropDownModel;
+            int shift = selectedItem?.IsChanged == true
+                ? presets.Where(p => p.IsChanged).ToList().FindIndex(p => p.Title == selectedItem.Title) - DefaultBoomPresets.SelectedIndex
+                : 0;
+            UpdateItems(false, false, shift);
             ItemsUpdatedCommand?.Execute(DefaultBoomPresets.SelectedItem);
             ItemUpdated?.Invoke(DefaultBoomPresets.SelectedItem, e);
         }
@@ -726,12 +741,13 @@ namespace Boom3D.Controls
         }
 
         /// <summary>
-        /// The sender here is the preset model itself, not a control. It is matched to the list
-        /// item by Title.
+        /// The sender is the edit list's hide box, whose DataContext is the preset. The flag is
+        /// stored, then the preset is matched to the list item by Title.
         /// </summary>
         private void BoomPresetItem_IsHiddenUpdated(object sender, RoutedEventArgs e)
         {
-            DropDownModel item = sender as DropDownModel;
+            DropDownModel item = (sender as Control).DataContext as DropDownModel;
+            EqualizerDataAccess.Instance.UpdateIsHidden(item.Title, item.IsHidden);
 
             DropDownModel updatedItem = null;
 
@@ -760,6 +776,10 @@ namespace Boom3D.Controls
                 }
 
             }
+
+            // The preset raises no change of IsHidden, so the rows are made again to show or
+            // collapse it.
+            DefaultBoomPresets.Items.Refresh();
         }
 
         private void ClosePopupBtn_Click(object sender, RoutedEventArgs e)

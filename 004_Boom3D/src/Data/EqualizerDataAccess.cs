@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Boom3D.Controls;
 
 namespace Boom3D.Data
 {
@@ -40,6 +42,35 @@ namespace Boom3D.Data
         {
             string query = "UPDATE Equalizer SET S1 = ?, S2 = ?, S3 = ?, S4 = ?, S5 = ?, S6 = ?, S7 = ?, S8 = ?, S9 = ?, S10 = ?, S11 = ?, S12 = ?, S13 = ?, S14 = ?, S15 = ?, S16 = ?, S17 = ?, S18 = ?, S19 = ?, S20 = ?, S21 = ?, S22 = ?, S23 = ?, S24 = ?, S25 = ?, S26 = ?, S27 = ?, S28 = ?, S29 = ?, S30 = ?, S31 = ? WHERE Title = ?";
             return DataAccess.CUD(query, values.Append(title).ToArray<object>());
+        }
+
+        /// <summary>
+        /// Deletes the preset with this title; returns the rows changed.
+        /// </summary>
+        public int DeleteRow(string title)
+        {
+            return DataAccess.CUD("DELETE FROM Equalizer WHERE Title = ?", title);
+        }
+
+        /// <summary>
+        /// Hides the preset with this title from the preset list, or shows it again.
+        /// </summary>
+        public int UpdateIsHidden(string title, bool isHidden)
+        {
+            return DataAccess.CUD("UPDATE Equalizer SET IsHidden = ? WHERE Title = ?", isHidden, title);
+        }
+
+        /// <summary>
+        /// Stores the order of the presets as listed: each user preset gets its place among the user
+        /// presets as CustomSortIndex. The built-in presets are not rows and are skipped.
+        /// </summary>
+        public void UpdateCustomSortIndex(IEnumerable<DropDownModel> presets)
+        {
+            int index = 0;
+            foreach (DropDownModel preset in presets.Where(p => p.IsChanged))
+            {
+                DataAccess.CUD("UPDATE Equalizer SET CustomSortIndex = ? WHERE Title = ?", index++, preset.Title);
+            }
         }
     }
 }
