@@ -121,19 +121,25 @@ namespace Foundation.Core
 
         /// <summary>
         /// Raises PropertyChanged for SelectAllEqualizers, which EqualizerDropdown.xaml binds to,
-        /// and for EqualizerSelectedIndex, which MainPage.xaml binds the preset list to.
+        /// for EqualizerSelectedIndex, which MainPage.xaml binds the preset list to, and for
+        /// IsEqualizerOn, which MainPage.xaml binds the equalizer switch to and the hotkey flips.
         /// </summary>
         public class EqualizerGroup : ObservableObject
         {
             private bool _selectAllEqualizers;
             private int _equalizerSelectedIndex;
+            private bool _isEqualizerOn;
 
             public int EqualizerSelectedIndex
             {
                 get => _equalizerSelectedIndex;
                 set => SetProperty(ref _equalizerSelectedIndex, value);
             }
-            public bool IsEqualizerOn { get; set; }
+            public bool IsEqualizerOn
+            {
+                get => _isEqualizerOn;
+                set => SetProperty(ref _isEqualizerOn, value);
+            }
             public bool IsAdvanced { get; set; }
             public string SelectedEqualizerName { get; set; } = "";
 
