@@ -74,9 +74,10 @@ internal static class Account
             return Results.Json(new { status, source = m.Source });
         });
 
-        // No mail is sent by the stand-in; a known address is answered as done.
+        // No mail is sent by the stand-in; a known address is answered as done. The client hands on only the reason of
+        // a forgot-password answer, so its refusal carries none.
         app.MapPost("/api/email/resend", (JsonObject body, VendorState state) => Known(state, Str(body, "e"), "confirmation mail sent"));
-        app.MapPost("/api/password/forgot", (JsonObject body, VendorState state) => Known(state, Str(body, "email"), "password reset mail sent"));
+        app.MapPost("/api/password/forgot", (JsonObject body, VendorState state) => Known(state, Str(body, "email"), "password reset mail sent", null));
 
         // The licence server always refuses.
         app.MapPost("/api/key/register", () => Results.Json(new { status = "0", statusCode = "BadRequest", reason = "licence key not accepted" }));
@@ -107,10 +108,10 @@ internal static class Account
         });
     }
 
-    static IResult Known(VendorState state, string email, string done) =>
+    static IResult Known(VendorState state, string email, string done, string refused = "no account with this email") =>
         state.Accounts.ContainsKey(email?.Trim().ToLowerInvariant() ?? "")
             ? Results.Json(new { status = "1", reason = done })
-            : Refuse(1005, "no account with this email");
+            : Refuse(1005, refused);
 
     // A refusal is an answer (HTTP 200), as the client reads it: it keeps a reply's body only on success.
     static IResult Refuse(int code, string reason) =>

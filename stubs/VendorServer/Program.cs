@@ -29,7 +29,8 @@
 //               session, 1004 wrong password, 1005 no account, 1006 account exists, 1007 licence refused. Login -> {status:"1", statusCode:"ValidationSucceed",
 //               userid, session}; account/check -> {status:"NotExist"|"ExistNotConfirmed"|"ExistConfirmedFacebook"|
 //               "ExistConfirmedGoogle"}; key/register -> {status:"0", statusCode:"BadRequest"} (always refused);
-//               key/unregister -> {status:"0", code:1007}; profile purchases and store collection are always empty (unpaid).
+//               key/unregister -> {status:"0", code:1007}; password/forgot refuses with no reason (the client reads a
+//               reason as sent); profile purchases and store collection are always empty (unpaid).
 //   Trial       POST/GET /v1/license      (Constants.BaseGDUrl) -> 403 {isSuccess:false, code:"InvalidKey"}
 //   Store page  GET  /store               (Constants.StoreBaseUrl) plain page, nothing can be bought
 //   Radio       (base Constants.RadioUrl, every call with ?client_id=Constants.RadioApiClientId, else 401;

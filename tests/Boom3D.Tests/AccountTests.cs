@@ -64,6 +64,21 @@ public class AccountTests
     }
 
     [Fact]
+    public async Task ForgotPasswordIsSentOnlyForAKnownAddress()
+    {
+        var email = NewEmail();
+        await _users.SignUpAsync(email, "s3cret!", "Listener", "");
+
+        var known = await _users.ResetPasswordAsync(email);
+        var unknown = await _users.ResetPasswordAsync(NewEmail());
+        var empty = await _users.ResetPasswordAsync("");
+
+        Assert.True(known.IsSuccess);
+        Assert.False(unknown.IsSuccess);
+        Assert.False(empty.IsSuccess);
+    }
+
+    [Fact]
     public async Task CheckAccountSendsAnUnknownEmailToSignupAPasswordAccountToLoginAndAGoogleUserToSocialLogin()
     {
         var google = new SocialUser { EmailID = NewEmail(), UserID = "g-1", Name = "Listener", AccessToken = "token", SocialMediaType = SocialMediaType.GOOGLE };

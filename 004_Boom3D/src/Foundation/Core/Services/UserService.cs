@@ -84,7 +84,8 @@ namespace Foundation.Core.Services
         }
 
         /// <summary>
-        /// The service's reason text is all the call returns; none means no answer.
+        /// The service's reason text is all the call returns; it carries one only when the mail is
+        /// sent, none means a refusal or no answer.
         /// </summary>
         public async Task<Result> ResetPasswordAsync(string email) =>
             string.IsNullOrEmpty(await _webStoreServices.ForgotPassword(email)) ? Result.Failure(NoReply) : Result.Success();
