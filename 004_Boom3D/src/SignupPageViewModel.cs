@@ -60,7 +60,7 @@ public partial class SignupPageViewModel : ObservableObject
         properties.Add(LogConstant.Property.Action, LogConstant.UserAction_SignUp);
         properties.Add(LogConstant.Property.Days, store.License.DaysUsed);
         analytics.RecordEvent(LogConstant.Event.SignupScreen, properties);
-        if (Password == "" || ConfirmPassword == "")
+        if (string.IsNullOrEmpty(Password) || string.IsNullOrEmpty(ConfirmPassword))
         {
             ServerResponse = Loc.LocStrings.PasswordNotEnteredText;
             return false;
