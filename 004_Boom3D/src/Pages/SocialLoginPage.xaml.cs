@@ -15,6 +15,13 @@ namespace Boom3D.Pages
             viewModel = ServiceProvider.Get<SocialLoginViewModel>();
             DataContext = viewModel;
             viewModel.AccountType = accountType;
+
+            // Only a successful social sign-in leaves this page.
+            viewModel.ResponseReceived += (isSuccess) =>
+            {
+                if (isSuccess)
+                    NavigationService.GoBackToMainPage();
+            };
         }
 
         /// <summary>
