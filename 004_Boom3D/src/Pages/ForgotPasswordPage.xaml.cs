@@ -35,5 +35,10 @@ namespace Boom3D.Pages
             progressRing.Visibility = Visibility.Visible;
             viewModel.ForgotPasswordCommand?.Execute(null);
         }
+
+        private void FPLoginBtn_Click(object sender, RoutedEventArgs e)
+        {
+            NavigationService.Navigate(new LoginPage(viewModel.Email, ""));
+        }
     }
 }
