@@ -269,10 +269,10 @@ namespace Boom3D.Core
                 int oldcount = Playlist.Items.Count;
                 // Tag reading runs off the UI thread. Per-file failures only set the dialog flag,
                 // so the remaining files are still added.
+                string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
                 Task task = Task.Run((Action)delegate
                       {
 
-                          string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
                           if (files == null)
                           {
                               return;
@@ -560,7 +560,7 @@ namespace Boom3D.Core
 
             PlaylistModelViewModel.DeleteItem(itemToDelete);
 
-            if (itemToDelete.Id < selectedItem.Id)
+            if (selectedItem != null && itemToDelete.Id < selectedItem.Id)
             {
                 NewIndex--;
             }
@@ -568,7 +568,7 @@ namespace Boom3D.Core
 
             // The removed entry was the one shown. The player stops, and the -1/NewIndex pair
             // forces a fresh selection of whatever now sits at that index.
-            if (itemToDelete.Title == selectedItem.Title)
+            if (selectedItem != null && itemToDelete.Title == selectedItem.Title)
             {
                 MPlayer.Stop();
                 Properties.Settings.Default.PlaylistSelectedIndex = -1;
