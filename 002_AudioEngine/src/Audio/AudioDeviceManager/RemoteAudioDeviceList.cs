@@ -46,23 +46,29 @@ class RemoteAudioDeviceList : IReadOnlyList<DeviceInformation>, INotifyCollectio
     }
 
     /// <summary>
-    /// Watcher callbacks run off the UI thread. Only the notification is posted back to the
+    /// Watcher callbacks run off the UI thread. List changes and notifications are posted back to the
     /// captured context.
     /// </summary>
     void RemoteDevice_Added(DeviceWatcher sender, DeviceInformation args)
     {
-        _deviceList.Add(args);
-        UpdateAndNotify();
+        _synchronizer.Post(_ =>
+        {
+            _deviceList.Add(args);
+            UpdateAndNotify();
+        }, null);
     }
 
     void RemoteDevice_Removed(DeviceWatcher sender, DeviceInformationUpdate args)
     {
         // Removals for ids not in the list are ignored, and only the first match is removed.
-        if (_deviceList.Where(x => x.Id == args.Id).FirstOrDefault() is { } input)
+        _synchronizer.Post(_ =>
         {
-            _deviceList.Remove(input);
-            UpdateAndNotify();
-        }
+            if (_deviceList.Where(x => x.Id == args.Id).FirstOrDefault() is { } input)
+            {
+                _deviceList.Remove(input);
+                UpdateAndNotify();
+            }
+        }, null);
     }
 
     void UpdateAndNotify()
