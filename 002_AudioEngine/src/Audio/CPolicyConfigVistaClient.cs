@@ -18,9 +18,12 @@ public class CPolicyConfigVistaClient : IDisposable
     /// </summary>
     public int SetDefaultDevice(string deviceID)
     {
-        _policyConfigVistaClient?.SetDefaultEndpoint(deviceID, ERole.eConsole);
-        _policyConfigVistaClient?.SetDefaultEndpoint(deviceID, ERole.eMultimedia);
-        _policyConfigVistaClient?.SetDefaultEndpoint(deviceID, ERole.eCommunications);
+        int hr = _policyConfigVistaClient?.SetDefaultEndpoint(deviceID, ERole.eConsole) ?? 0;
+        if (hr < 0) return hr;
+        hr = _policyConfigVistaClient?.SetDefaultEndpoint(deviceID, ERole.eMultimedia) ?? 0;
+        if (hr < 0) return hr;
+        hr = _policyConfigVistaClient?.SetDefaultEndpoint(deviceID, ERole.eCommunications) ?? 0;
+        if (hr < 0) return hr;
 
         return 0;
     }
