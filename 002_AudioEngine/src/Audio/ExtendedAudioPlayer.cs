@@ -62,10 +62,10 @@ namespace Audio
             get => _isPlaying;
             set
             {
-                if (_isPlaying) { Pause(); }
+                if (!value) { Pause(); }
                 else
                 {
-                    _mediaPlayer?.Play();
+                    Play();
                 }
 
                 _isPlaying = value;
@@ -139,7 +139,7 @@ namespace Audio
 
         private void AudioPlayer_MediaPlaying(object sender, object e)
         {
-            // Any tick counts as playing, since the timer only runs between open and end or
+            // Any tick counts as playing, since the timer is stopped on pause, stop, end and
             // failure.
             _isPlaying = true;
             if (_mediaPlayer is null) { return; }
@@ -198,6 +198,8 @@ namespace Audio
             if (_mediaPlayer is not null && _mediaPlayer.CanPause is true)
             {
                 _mediaPlayer?.Pause();
+                _timer?.Stop();
+                _isPlaying = false;
             }
         }
 
@@ -207,6 +209,8 @@ namespace Audio
         public void Stop()
         {
             _mediaPlayer?.Stop();
+            _timer?.Stop();
+            _isPlaying = false;
             // Close releases the opened media. After Stop, the parameterless Play has nothing to
             // play until a source is opened again.
             _mediaPlayer?.Close();
@@ -298,6 +302,7 @@ namespace Audio
         public void Play()
         {
             _mediaPlayer?.Play();
+            if (_mediaPlayer?.Source is not null) { _timer?.Start(); }
         }
 
         /// <summary>
