@@ -15,9 +15,9 @@ namespace AudioEngine.Audio
     public class AudioDeviceList : IReadOnlyList<DeviceInformation>, INotifyCollectionChanged, IDisposable
     {
         readonly DeviceWatcher deviceWatcher;
-        public int Count => _deviceList.Count;
+        public int Count { get { lock (_lock) return _deviceList.Count; } }
 
-        public DeviceInformation this[int index] => _deviceList[index];
+        public DeviceInformation this[int index] { get { lock (_lock) return _deviceList[index]; } }
         public event NotifyCollectionChangedEventHandler CollectionChanged;
 
         public event EventHandler<DeviceInformation> Added;
@@ -29,6 +29,7 @@ namespace AudioEngine.Audio
         /// </summary>
         readonly SynchronizationContext _synchronizer = SynchronizationContext.Current;
         readonly List<DeviceInformation> _deviceList = [];
+        readonly object _lock = new();
         public AudioDeviceList()
         {
             // The field is readonly and unset here, so this branch always runs.
@@ -55,10 +56,15 @@ namespace AudioEngine.Audio
         void Watcher_Removed(DeviceWatcher sender, DeviceInformationUpdate args)
         {
             // Removal events for devices never added are ignored and raise nothing.
-            var device = _deviceList.Where(x => x.Id == args.Id).FirstOrDefault();
+            DeviceInformation device;
+            lock (_lock)
+            {
+                device = _deviceList.Where(x => x.Id == args.Id).FirstOrDefault();
+                if (device != null)
+                    _ = _deviceList.Remove(device);
+            }
             if (device != null)
             {
-                _ = _deviceList.Remove(device);
                 Removed?.Invoke(sender, args);
                 UpdateAndNotify();
             }
@@ -67,7 +73,8 @@ namespace AudioEngine.Audio
         void Watcher_Added(DeviceWatcher sender, DeviceInformation args)
         {
             // Duplicate Added notifications for one Id would add the device twice.
-            _deviceList.Add(args);
+            lock (_lock)
+                _deviceList.Add(args);
             Added?.Invoke(sender, args);
             UpdateAndNotify();
         }
@@ -93,11 +100,12 @@ namespace AudioEngine.Audio
 
         public IEnumerator<DeviceInformation> GetEnumerator()
         {
-            return _deviceList.GetEnumerator();
+            lock (_lock)
+                return _deviceList.ToList().GetEnumerator();
         }
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            return _deviceList.GetEnumerator();
+            return GetEnumerator();
         }
     }
 }
