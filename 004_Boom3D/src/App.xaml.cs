@@ -190,16 +190,16 @@ namespace Boom3D
                 Settings.Default.DeviceID
                 );
             this._analytics.CreateAsync("");
+            SplashScreen splashScreen = null;
             try
             {
                 CommandLine.Parser.Default.ParseArguments<CmdOptions>(e.Args).WithParsed(M => CmdOptions = M);
                 _fileLogger.RecordEvent("OnStartup()", e.Args);
-                SplashScreen splashScreen = null;
                 if (!CmdOptions.Tray)
                 {
                     splashScreen = new SplashScreen("Assets/OnBoard/splash.png");
                     // Not auto-closed and kept topmost; it stays until closed after the main
-                    // window is built.
+                    // window step, or when startup fails.
                     splashScreen.Show(false, true);
                 }
 
@@ -220,8 +220,8 @@ namespace Boom3D
                 if (!ToastNotificationManagerCompat.WasCurrentProcessToastActivated())
                 {
                     _window = new Chrome();
-                    splashScreen?.Close(TimeSpan.Zero);
                 }
+                splashScreen?.Close(TimeSpan.Zero);
 
                 // Incremented on every launch; RateAndReview prompts only when this equals the
                 // remote prompt count plus the launches a declined prompt put it off by.
@@ -244,6 +244,7 @@ namespace Boom3D
             catch (Exception exception)
             {
                 _analytics.RecordError("OnStartup " + exception.Message, exception);
+                splashScreen?.Close(TimeSpan.Zero);
             }
 
             // Runs even when startup threw, so files passed on launch are still queued for
