@@ -29,12 +29,13 @@ namespace Boom3D.Audio
             get
             {
                 // Null once the session is disconnected or disposed.
-                if (_sessionControl == null)
+                var sessionControl = _sessionControl;
+                if (sessionControl == null)
                 {
                     return null;
                 }
 
-                uint processId = _sessionControl.GetProcessID;
+                uint processId = sessionControl.GetProcessID;
 
                 // 여러 방법 시도
                 var processDiagInfo = ProcessDiagnosticInfo.TryGetForProcessId(processId);
@@ -57,7 +58,7 @@ namespace Boom3D.Audio
                     return process.MainModule?.FileVersionInfo?.ProductName ?? process.ProcessName;
                 }
 
-                return _sessionControl.DisplayName;
+                return sessionControl.DisplayName;
             }
         }
 
@@ -116,7 +117,14 @@ namespace Boom3D.Audio
             if (control.GetProcessID > 0)
             {
                 var pr = Process.GetProcessById((int)control.GetProcessID);
-                AppFilePath = pr.MainModule.FileName;
+                try
+                {
+                    AppFilePath = pr.MainModule.FileName;
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                    // Module of an inaccessible process cannot be read; no path and no icon.
+                }
 
             }
 

@@ -56,10 +56,11 @@ public class SessionInfo : ObservableObject, IAudioSessionEventsHandler, IDispos
         {
             // _sessionControl is null after disconnect or dispose, and every getter then returns
             // its fallback value.
-            if (_sessionControl is null) return null;
+            var sessionControl = _sessionControl;
+            if (sessionControl is null) return null;
 
             // Use native API to get PID from session control
-            uint nativePid = _sessionControl.GetProcessID;
+            uint nativePid = sessionControl.GetProcessID;
 
             // Check if this is an MSIX/packaged process
             var processDiagnosticInfo = Windows.System.Diagnostics.ProcessDiagnosticInfo.TryGetForProcessId(nativePid);
@@ -90,7 +91,7 @@ public class SessionInfo : ObservableObject, IAudioSessionEventsHandler, IDispos
             }
 
             // Fallback to NAudio's DisplayName
-            return _sessionControl.DisplayName;
+            return sessionControl.DisplayName;
         }
     }
 
