@@ -189,8 +189,8 @@ public class AudioEffectController : NotifyPropertyChanged, IDisposable
         _session?.Dispose();
         _session = null;
 
-        _deviceManager?.Dispose();
         _deviceManager?.SwitchToDefault();
+        _deviceManager?.Dispose();
     }
 
     public bool StartBoomSession()
@@ -204,6 +204,7 @@ public class AudioEffectController : NotifyPropertyChanged, IDisposable
             && _deviceManager.BoomAudioDevice?.ToMMDevice() is not null)
         {
             _session?.Dispose();
+            _session = null;
             try
             {
                 _boomDevice = null;
