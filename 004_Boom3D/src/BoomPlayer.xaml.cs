@@ -1114,10 +1114,11 @@ namespace Boom3D
         public async Task DragAndDropToAllSongs(object sender, DragEventArgs e, bool AddToUpNext = false)
         {
             bool ShowDialog = false;
+            // Get all files. The drop's data can only be read while the drop event runs, so it is
+            // read here, not in the task.
+            string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
             Task<string[]> task = Task.Run(async () =>
             {
-                // Get all files
-                string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
                 if (files == null)
                 {
                     ShowDialog = true;
@@ -1133,7 +1134,7 @@ namespace Boom3D
                     {
                         // Folders are walked recursively, including every subfolder.
                         var fileList = Directory.EnumerateFiles(filename, "*.*", SearchOption.AllDirectories)
-                          .Where(f => f.EndsWith(".mp3") || f.EndsWith(".m4a") || f.EndsWith(".flac") || f.EndsWith(".aac") || f.EndsWith(".wav") || f.EndsWith(".mp4") || f.EndsWith(".wma") || f.EndsWith(".mov") || f.EndsWith(".avi"));
+                          .Where(f => IsSupportedAudioFile(f));
                         foreach (var file in fileList)
                         {
                             try
@@ -1168,7 +1169,11 @@ namespace Boom3D
             // Set while the import task is already running. It is hidden again once the task
             // completes, successful or not.
             DBLoadingGrid.Visibility = Visibility.Visible;
-            if (await task != null)
+            // A folder that can't be read, or a path gone since the drop, fails the whole task;
+            // that shows the dialog too.
+            string[] droppedFiles = null;
+            try { droppedFiles = await task; } catch (Exception) { ShowDialog = true; }
+            if (droppedFiles != null)
             {
 
                 PlaylistController.SortPlaylist(PlaylistController.UniquePlaylistItems);
@@ -2059,9 +2064,9 @@ namespace Boom3D
             ObservableCollection<PlaylistApp.PlaylistModel> playList = new ObservableCollection<PlaylistApp.PlaylistModel>();
             if (!string.IsNullOrEmpty(item.PlaylistContainer))
             {
-                // Container names end with '$'; the last character is dropped, e.g. "Road$"
-                // becomes "Road".
-                var NextFromcontainer = item.PlaylistContainer.Remove(item.PlaylistContainer.Length - 1, 1);
+                // Container names are each followed by '$'; the first name is used, e.g.
+                // "Road$Gym$" gives "Road".
+                var NextFromcontainer = item.PlaylistContainer.Split('$')[0];
                 playList = PlaylistController.LoadUserPlaylist(NextFromcontainer, playList);
                 Settings.Default.PlayerData.SelectedUserPlaylistName = NextFromcontainer;
                 Settings.Default.PlayerData.SelectedPlaylistType = "UserPlaylistViewModel";
@@ -2459,8 +2464,8 @@ namespace Boom3D
         }
 
         /// <summary>
-        /// Fire-and-forget. Each entry gets its list position as PlaylistIndex before its row is
-        /// added. Errors are ignored.
+        /// Fire-and-forget. The stored queue is emptied, then each entry gets its list position as
+        /// PlaylistIndex before its row is added. Errors are ignored.
         /// </summary>
         private async void UpdateUpNextPlaylistDatabase()
         {
@@ -2468,7 +2473,7 @@ namespace Boom3D
             {
                 try
                 {
-                    PlaylistApp.Data.PlaylistDataAccess.ResetIsNextFromStatus();
+                    PlaylistApp.Data.UpNextPlaylistDataAccess.Instance.DeleteAllFromUpNext();
                     foreach (var item in UpNextPlaylist)
                     {
                         item.PlaylistIndex = UpNextPlaylist.IndexOf(UpNextPlaylist.Where(i => i.Id == item.Id && i.PlaylistContainer == item.PlaylistContainer).FirstOrDefault());
