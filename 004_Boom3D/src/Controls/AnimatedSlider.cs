@@ -12,12 +12,29 @@ namespace Boom3D.Controls
     {
         public static readonly DependencyProperty AnimatedValueProperty =
             DependencyProperty.Register(nameof(AnimatedValue), typeof(double), typeof(AnimatedSlider),
-                                new PropertyMetadata(0.0));
+                                new PropertyMetadata(0.0, OnAnimatedValueChanged));
 
         private readonly DoubleAnimation _valueAnimation;
         private readonly Storyboard _valueAnimationStoryBoard;
 
         private bool _isAnimation = true;
+        private bool _isSyncingAnimatedValue;
+
+        private static void OnAnimatedValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var slider = (AnimatedSlider)d;
+            if (!slider._isSyncingAnimatedValue)
+            {
+                slider.UpdateValue((double)e.NewValue);
+            }
+        }
+
+        private void ValueAnimationStoryBoard_Completed(object sender, EventArgs e)
+        {
+            double finalValue = Value;
+            Value = finalValue;
+            BeginAnimation(ValueProperty, null);
+        }
         public AnimatedSlider()
         {
             _valueAnimation = new DoubleAnimation { Duration = TimeSpan.FromSeconds(0.3) };
@@ -26,6 +43,7 @@ namespace Boom3D.Controls
 
             _valueAnimationStoryBoard = new Storyboard();
             _valueAnimationStoryBoard.Children.Add(_valueAnimation);
+            _valueAnimationStoryBoard.Completed += ValueAnimationStoryBoard_Completed;
 
             ValueChanged += AnimatedSlider_ValueChanged;
         }
@@ -36,7 +54,9 @@ namespace Boom3D.Controls
         /// </summary>
         private void AnimatedSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
+            _isSyncingAnimatedValue = true;
             SetValue(AnimatedValueProperty, e.NewValue);
+            _isSyncingAnimatedValue = false;
         }
 
         public double AnimatedValue
@@ -77,7 +97,9 @@ namespace Boom3D.Controls
         {
             // Set at once, then overwritten by each frame's Value through ValueChanged until the
             // animation ends.
+            _isSyncingAnimatedValue = true;
             SetValue(AnimatedValueProperty, value);
+            _isSyncingAnimatedValue = false;
             _valueAnimation.To = value;
             _valueAnimationStoryBoard.Begin();
         }
