@@ -150,7 +150,7 @@ namespace Boom3D.Controls
                     // Strips everything except digits, '.', '+' and '-'. Input such as "1.2.3" or
                     // "-" still fails to parse, and the message box shows the error. On success
                     // the value animates to the new setting.
-                    AnimatedValue = Convert.ToDouble(System.Text.RegularExpressions.Regex.Replace(PartPopUpTextBox.Text, "[^0-9.+-]", ""));
+                    AnimatedValue = Convert.ToDouble(System.Text.RegularExpressions.Regex.Replace(PartPopUpTextBox.Text, "[^0-9.+-]", ""), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {
