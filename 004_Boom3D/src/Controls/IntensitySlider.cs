@@ -49,6 +49,9 @@ namespace Boom3D.Controls
 
         private void IntensitySlider_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            if (PARTSelectionRange == null)
+                return;
+
             if (!IsEnabled)
             {
                 PARTSelectionRange.Fill = new SolidColorBrush(Color.FromRgb(48, 51, 54));
