@@ -131,37 +131,37 @@ namespace Boom3D.Helpers
            double v14 = 0, double v15 = 0, double v16 = 0, double v17 = 0, double v18 = 0, double v19 = 0, double v20 = 0, double v21 = 0, double v22 = 0, double v23 = 0, double v24 = 0, double v25 = 0, double v26 = 0, double v27 = 0, double v28 = 0, double v29 = 0,
            double v30 = 0, double v31 = 0)
         {
-            string cV1 = v1.ToString();
-            string cV2 = v2.ToString();
-            string cV3 = v3.ToString();
-            string cV4 = v4.ToString();
-            string cV5 = v5.ToString();
-            string cV6 = v6.ToString();
-            string cV7 = v7.ToString();
-            string cV8 = v8.ToString();
-            string cV9 = v9.ToString();
-            string cV10 = v10.ToString();
-            string cV11 = v11.ToString();
-            string cV12 = v12.ToString();
-            string cV13 = v13.ToString();
-            string cV14 = v14.ToString();
-            string cV15 = v15.ToString();
-            string cV16 = v16.ToString();
-            string cV17 = v17.ToString();
-            string cV18 = v18.ToString();
-            string cV19 = v19.ToString();
-            string cV20 = v20.ToString();
-            string cV21 = v21.ToString();
-            string cV22 = v22.ToString();
-            string cV23 = v23.ToString();
-            string cV24 = v24.ToString();
-            string cV25 = v25.ToString();
-            string cV26 = v26.ToString();
-            string cV27 = v27.ToString();
-            string cV28 = v28.ToString();
-            string cV29 = v29.ToString();
-            string cV30 = v30.ToString();
-            string cV31 = v31.ToString();
+            string cV1 = v1.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV2 = v2.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV3 = v3.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV4 = v4.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV5 = v5.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV6 = v6.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV7 = v7.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV8 = v8.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV9 = v9.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV10 = v10.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV11 = v11.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV12 = v12.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV13 = v13.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV14 = v14.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV15 = v15.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV16 = v16.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV17 = v17.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV18 = v18.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV19 = v19.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV20 = v20.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV21 = v21.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV22 = v22.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV23 = v23.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV24 = v24.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV25 = v25.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV26 = v26.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV27 = v27.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV28 = v28.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV29 = v29.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV30 = v30.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string cV31 = v31.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
             if (IsAdvanced)
             {
@@ -359,7 +359,7 @@ namespace Boom3D.Helpers
             PlaylistModel playlistModel = new PlaylistModel();
             try
             {
-                var storeFile = await Windows.Storage.StorageFile.GetFileFromPathAsync(file);
+                var storeFile = await Windows.Storage.StorageFile.GetFileFromPathAsync(fileName);
                 if (file != null)
                 {
                     var musicProperties = await storeFile.Properties.GetMusicPropertiesAsync();
