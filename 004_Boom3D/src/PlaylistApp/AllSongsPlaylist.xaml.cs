@@ -114,9 +114,10 @@ namespace Boom3D.PlaylistApp
             // failed files still produces one dialog.
             bool ShowDialog = false;
 
+            var fileList = (string[])e.Data.GetData(System.Windows.DataFormats.FileDrop);
+
             var task = Task.Run(() =>
             {
-                var fileList = (string[])e.Data.GetData(System.Windows.DataFormats.FileDrop);
 
                 if (fileList == null)
                     return;
@@ -127,13 +128,12 @@ namespace Boom3D.PlaylistApp
 
                 foreach (var itemPath in fileList)
                 {
-                    // Folders are walked recursively. This suffix test is case-sensitive, so
-                    // "song.MP3" inside a folder is not matched, while single files below are
-                    // lowercased first.
+                    // Folders are walked recursively. This suffix test ignores case, like the
+                    // test for single files below.
                     if ((File.GetAttributes(itemPath) & FileAttributes.Directory) == FileAttributes.Directory)
                     {
                         foreach (string file in Directory.EnumerateFiles(itemPath, "*.*", SearchOption.AllDirectories)
-                            .Where(f =>
+                            .Where(path => path.ToLower() is var f && (
                             f.EndsWith(".mp3") ||
                             f.EndsWith(".m4a") ||
                             f.EndsWith(".flac") ||
@@ -142,7 +142,7 @@ namespace Boom3D.PlaylistApp
                             f.EndsWith(".mp4") ||
                             f.EndsWith(".wma") ||
                             f.EndsWith(".mov") ||
-                            f.EndsWith(".avi")))
+                            f.EndsWith(".avi"))))
                         {
                             // A failing file is recorded and the scan moves on to the next one.
                             try
@@ -185,7 +185,7 @@ namespace Boom3D.PlaylistApp
             // Runs on the UI thread after the task has started. The code after the await also
             // resumes on the UI thread, so these visibility changes happen there.
             BoomPlayer.Instance.DBLoadingGrid.Visibility = Visibility.Visible;
-            await task;
+            try { await task; } catch (Exception) { ShowDialog = true; }
             // Sorting happens once, after every add has finished, rather than once per file.
             PlaylistController.SortPlaylist(PlaylistController.UniquePlaylistItems);
             FileLoaded?.Invoke(sender, null);
