@@ -83,6 +83,7 @@ namespace Boom3D.Tests
         {
             AddSong("Alpha", "Oscar", "00:05:00", "Road");
             AddSong("Bravo", "Mike", "00:04:00", "Roadside");
+            AddSong("Charlie", "Kilo", "00:02:00", "OffRoad");
             LoadLibrary();
 
             new AllSongsPlaylistViewModel(null).RenamePlaylist("Road", "Drive");
@@ -90,6 +91,7 @@ namespace Boom3D.Tests
 
             Assert.Equal(new[] { "Alpha" }, Titles(PlaylistController.LoadUserPlaylist("Drive")));
             Assert.Equal(new[] { "Bravo" }, Titles(PlaylistController.LoadUserPlaylist("Roadside")));
+            Assert.Equal(new[] { "Charlie" }, Titles(PlaylistController.LoadUserPlaylist("OffRoad")));
             Assert.Empty(PlaylistController.LoadUserPlaylist("Road"));
         }
 

@@ -83,8 +83,8 @@ namespace Boom3D.PlaylistApp
                     // EnumerateFiles is lazy, so the real count is not known before adding begins
                     // and the total is set to 1.
                     BoomPlayer.Instance.TotalFilesCount = 1;
-                    IEnumerable<string> Files = Directory.EnumerateFiles(FolderName, "*.*", SearchOption.AllDirectories)
-                    .Where(f => f.EndsWith(".mp3") || f.EndsWith(".m4a") || f.EndsWith(".flac") || f.EndsWith(".aac") || f.EndsWith(".wav") || f.EndsWith(".mp4") || f.EndsWith(".wma") || f.EndsWith(".mov") || f.EndsWith(".avi"));
+                    IEnumerable<string> Files = Directory.EnumerateFiles(FolderName, "*.*", new EnumerationOptions { RecurseSubdirectories = true, IgnoreInaccessible = true, MatchType = MatchType.Win32, AttributesToSkip = 0 })
+                    .Where(f => new[] { ".mp3", ".m4a", ".flac", ".aac", ".wav", ".mp4", ".wma", ".mov", ".avi" }.Any(ext => f.EndsWith(ext, StringComparison.OrdinalIgnoreCase)));
                     foreach (var file in Files)
                     {
                         // Each file is tried on its own, so one unreadable file does not stop the
@@ -183,7 +183,7 @@ namespace Boom3D.PlaylistApp
         {
             bool ShowDialog = false;
 
-            var songsTask = Task.Run(() =>
+            var songsTask = Task.Run(async () =>
             {
                 // Here the total is known up front, for example 5 for five selected files.
                 BoomPlayer.Instance.TotalFilesCount = FileNames.Length;
@@ -191,7 +191,7 @@ namespace Boom3D.PlaylistApp
                 {
                     try
                     {
-                        PlaylistController.AddFile(file);
+                        await PlaylistController.AddFile(file);
                     }
                     catch (Exception)
                     {
@@ -228,7 +228,7 @@ namespace Boom3D.PlaylistApp
             {
                 if (song.PlaylistContainer.Contains(oldTitle))
                 {
-                    song.PlaylistContainer = song.PlaylistContainer.Replace(oldTitle + "$", newTitle + "$");
+                    song.PlaylistContainer = ("$" + song.PlaylistContainer).Replace("$" + oldTitle + "$", "$" + newTitle + "$").Substring(1);
                     PlaylistDataAccess.UpdatePlaylistContainerValueInPlaylist(song);
                 }
             }
