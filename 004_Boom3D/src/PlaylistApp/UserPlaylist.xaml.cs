@@ -99,9 +99,9 @@ namespace Boom3D.PlaylistApp
             if (e.Data != null)
             {
                 ShowDialog = false;
+                var paths = (string[])e.Data.GetData(DataFormats.FileDrop);
                 var tasks = Task.Run(() =>
                 {
-                    var paths = (string[])e.Data.GetData(DataFormats.FileDrop);
                     // A drop without file paths ends the task with nothing added. The loading
                     // grid, sort and counter reset below still run.
                     if (paths == null)
@@ -174,7 +174,7 @@ namespace Boom3D.PlaylistApp
                 // Shown on the UI thread after the task has started, and hidden again only once it
                 // finishes.
                 BoomPlayer.Instance.DBLoadingGrid.Visibility = Visibility.Visible;
-                await tasks;
+                try { await tasks; } catch (Exception) { ShowDialog = true; }
                 // Sorted once after all files are added, not per file.
                 PlaylistController.SortPlaylist(PlaylistController.UserPlaylistItems);
                 FileLoaded?.Invoke(sender, null);
