@@ -96,8 +96,8 @@ namespace Boom3D.PlaylistApp
                     // Enumeration is lazy, so the real count is not known and the total is set to
                     // 1.
                     BoomPlayer.Instance.TotalFilesCount = 1;
-                    IEnumerable<string> Files = Directory.EnumerateFiles(FolderName, "*.*", SearchOption.AllDirectories)
-                    .Where(f => f.EndsWith(".mp3") || f.EndsWith(".m4a") || f.EndsWith(".flac") || f.EndsWith(".aac") || f.EndsWith(".wav") || f.EndsWith(".mp4") || f.EndsWith(".wma") || f.EndsWith(".mov") || f.EndsWith(".avi"));
+                    IEnumerable<string> Files = Directory.EnumerateFiles(FolderName, "*.*", new EnumerationOptions { RecurseSubdirectories = true, IgnoreInaccessible = true, MatchType = MatchType.Win32, AttributesToSkip = 0 })
+                    .Where(f => f.EndsWith(".mp3", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".m4a", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".flac", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".aac", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".wav", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".mp4", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".wma", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".mov", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".avi", StringComparison.OrdinalIgnoreCase));
                     foreach (var file in Files)
                     {
                         try
@@ -151,7 +151,7 @@ namespace Boom3D.PlaylistApp
         {
             bool ShowDialog = false;
 
-            var songsTask = Task.Run(() =>
+            var songsTask = Task.Run(async () =>
             {
                 // Here the total is the number of selected files.
                 BoomPlayer.Instance.TotalFilesCount = FileNames.Length;
@@ -159,7 +159,7 @@ namespace Boom3D.PlaylistApp
                 {
                     try
                     {
-                        PlaylistController.AddFile(file, UserPlaylistTitle);
+                        await PlaylistController.AddFile(file, UserPlaylistTitle);
                     }
                     catch (Exception)
                     {
