@@ -494,11 +494,11 @@ namespace Boom3D
             {
                 foreach (var track in AllSongsPlaylistItems)
                 {
-                    // Contains checks the bare title while Replace removes "title$"; e.g.
+                    // Only a whole "title$" entry is matched and removed; e.g.
                     // container "Rock$Pop$" with title "Pop" becomes "Rock$".
-                    if (track.PlaylistContainer!.Contains(title))
+                    if (("$" + track.PlaylistContainer!).Contains("$" + title + "$"))
                     {
-                        track.PlaylistContainer = track.PlaylistContainer.Replace(title + "$", "");
+                        track.PlaylistContainer = ("$" + track.PlaylistContainer).Replace("$" + title + "$", "$").Substring(1);
 
                         // Update the PlaylistContainer and DO NOT created the Track again since we are still updating the container of existing track.
                         PlaylistDataAccess.UpdatePlaylistContainerValueInPlaylist(track, false);

@@ -68,6 +68,7 @@ namespace Boom3D.Tests
         {
             AddSong("Alpha", "Oscar", "00:05:00", "Road");
             AddSong("Bravo", "Mike", "00:04:00", "Gym");
+            AddSong("Charlie", "Kilo", "00:02:00", "OffRoad");
             LoadLibrary();
 
             Assert.Equal(0, PlaylistController.DeleteSongsFromPlaylist("Road"));
@@ -75,7 +76,9 @@ namespace Boom3D.Tests
 
             Assert.Empty(PlaylistController.LoadUserPlaylist("Road"));
             Assert.Equal(new[] { "Bravo" }, Titles(PlaylistController.LoadUserPlaylist("Gym")));
-            Assert.Equal(new[] { "Alpha", "Bravo" }, Titles(PlaylistController.AllSongsPlaylistItems));
+            // A playlist whose name ends with the cleared one keeps its songs.
+            Assert.Equal(new[] { "Charlie" }, Titles(PlaylistController.LoadUserPlaylist("OffRoad")));
+            Assert.Equal(new[] { "Alpha", "Bravo", "Charlie" }, Titles(PlaylistController.AllSongsPlaylistItems));
         }
 
         [Fact]
