@@ -31,6 +31,8 @@ namespace Boom3D.RadioApp
         /// Stays -1 until a country is chosen, where it is reset to 1.
         /// </summary>
         public int currentlyDisplayedRadioPage = -1;
+        private bool isCountryPageLoading;
+        private bool isRadioPageLoading;
 
         //Actual RadioService
         private RadioHelper radioHelper;
@@ -161,7 +163,10 @@ namespace Boom3D.RadioApp
             try
             {
                 // Reads the code from Instance, so HandleCountryChange must set it before calling.
-                var response = await _radioServices.GetLocalRadiosAsync(Instance.countryCode, pageNo);
+                var requestedCountryCode = Instance.countryCode;
+                var response = await _radioServices.GetLocalRadiosAsync(requestedCountryCode, pageNo);
+                if (Instance.countryCode != requestedCountryCode)
+                    return;
 
                 if (response.IsSuccess && response.Value != null)
                 {
@@ -284,15 +289,19 @@ namespace Boom3D.RadioApp
                 // everything fits, so an offset of 0 also counts.
                 if (e.VerticalOffset == scrollViewer.ScrollableHeight)
                 {
-                    if (currentlyDisplayedRadioPage < RadiopagesCount)
+                    if (currentlyDisplayedRadioPage < RadiopagesCount && !isRadioPageLoading)
                     {
+                        isRadioPageLoading = true;
                         IsRadioContentProgressVisible = true;
+                        int countBeforeLoad = CountryRadios.Count;
                         // For example, with page 2 of 5 displayed, this requests page 3 and the
                         // counter then becomes 3.
                         await PopulateRadiosAsync(currentlyDisplayedRadioPage + 1);
                         IsRadioContentProgressVisible = false;
-                        // Advanced after the await whether or not the page was added.
-                        currentlyDisplayedRadioPage = currentlyDisplayedRadioPage + 1;
+                        // Advanced after the await only when the page added stations.
+                        if (CountryRadios.Count > countBeforeLoad)
+                            currentlyDisplayedRadioPage = currentlyDisplayedRadioPage + 1;
+                        isRadioPageLoading = false;
                     }
                 }
             }
@@ -311,12 +320,16 @@ namespace Boom3D.RadioApp
                 }
                 if (e.VerticalOffset == scrollViewer.ScrollableHeight)
                 {
-                    if (currentlyDisplayedPage < pagesCount)
+                    if (currentlyDisplayedPage < pagesCount && !isCountryPageLoading)
                     {
+                        isCountryPageLoading = true;
                         IsRadioSubContentProgressVisible = true;
+                        int countBeforeLoad = CountriesCollection.Count;
                         await PopulateContainer(currentlyDisplayedPage + 1);
                         IsRadioSubContentProgressVisible = false;
-                        currentlyDisplayedPage = currentlyDisplayedPage + 1;
+                        if (CountriesCollection.Count > countBeforeLoad)
+                            currentlyDisplayedPage = currentlyDisplayedPage + 1;
+                        isCountryPageLoading = false;
                     }
                 }
             }
@@ -344,7 +357,6 @@ namespace Boom3D.RadioApp
         {
             // Throws if the selected item is not a CountryContent.
             CountryContent contentItem = (CountryContent)NewValue;
-            Instance.currentlyDisplayedPage = 1;
             Instance.currentlyDisplayedRadioPage = 1;
             this.SelectedCountry = contentItem.Name;
             // Must be set before PopulateRadiosAsync, which reads it from Instance.
