@@ -24,6 +24,7 @@ namespace Boom3D.RadioApp
         /// </summary>
         private int currentlyDisplayedPage = -1;
         internal int pagesCount = -1;
+        private bool isLoadingPage = false;
 
         //Actual RadioService
         private RadioHelper radioHelper;
@@ -185,13 +186,23 @@ namespace Boom3D.RadioApp
                 // Only an exact bottom offset triggers the next page.
                 if (e.VerticalOffset == scrollViewer.ScrollableHeight)
                 {
-                    if (currentlyDisplayedPage < pagesCount)
+                    if (currentlyDisplayedPage < pagesCount && !isLoadingPage)
                     {
+                        isLoadingPage = true;
                         IsRadioContentProgressVisible = true;
-                        await PopulateRadiosAsync(currentlyDisplayedPage + 1);
+                        int countBeforeLoad = LocalRadios.Count;
+                        try
+                        {
+                            await PopulateRadiosAsync(currentlyDisplayedPage + 1);
+                        }
+                        finally
+                        {
+                            isLoadingPage = false;
+                        }
                         IsRadioContentProgressVisible = false;
-                        // Advanced after the await even if the load returned early or failed.
-                        currentlyDisplayedPage++;
+                        // Advanced after the await only when the page added stations.
+                        if (LocalRadios.Count > countBeforeLoad)
+                            currentlyDisplayedPage++;
                     }
                 }
             }
