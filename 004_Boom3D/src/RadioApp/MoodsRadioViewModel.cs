@@ -25,6 +25,7 @@ namespace Boom3D.RadioApp
         /// then.
         /// </summary>
         public int currentlyDisplayedPage = -1;
+        private bool isPageLoading;
         /// <summary>
         /// Null until a mood is selected.
         /// </summary>
@@ -103,13 +104,19 @@ namespace Boom3D.RadioApp
                 // Only an exact bottom offset triggers the next page.
                 if (e.VerticalOffset == scrollViewer.ScrollableHeight)
                 {
-                    if (currentlyDisplayedPage < pagesCount)
+                    if (currentlyDisplayedPage < pagesCount && !isPageLoading)
                     {
+                        isPageLoading = true;
                         IsRadioContentProgressVisible = true;
+                        int countBeforeLoad = MoodRadios.Count;
                         await PopulateRadiosAsync(currentlyDisplayedPage + 1);
                         IsRadioContentProgressVisible = false;
-                        // Advanced after the await even if no page was added.
-                        currentlyDisplayedPage += 1;
+                        // Advanced after the await only when the page added stations.
+                        if (MoodRadios.Count > countBeforeLoad)
+                        {
+                            currentlyDisplayedPage += 1;
+                        }
+                        isPageLoading = false;
                     }
                 }
             }
@@ -138,7 +145,10 @@ namespace Boom3D.RadioApp
             {
                 // With no mood selected, moodName is null, so this throws into the catch below and
                 // nothing loads.
-                var response = await _radioServices.GetStationRadios(Instance.moodName.Permalink, pageNo);
+                var requestedMood = Instance.moodName;
+                var response = await _radioServices.GetStationRadios(requestedMood.Permalink, pageNo);
+                if (Instance.moodName != requestedMood)
+                    return;
 
                 if (response.IsSuccess && response.Value != null)
                 {
