@@ -105,6 +105,11 @@ namespace Boom3D.RadioApp
         /// Last page appended to GenreRadios. It is reset to 1 whenever a new genre is selected.
         /// </summary>
         public int currentlyDisplayedPage = -1;
+        /// <summary>
+        /// Set by PopulateRadiosAsync when the requested page was received for the current genre.
+        /// </summary>
+        private bool lastPageLoaded;
+        private bool isPageLoading;
 
         public MusicGenreRadioViewModel(RadioService radioServices)
         {
@@ -129,6 +134,7 @@ namespace Boom3D.RadioApp
 
         public async Task PopulateRadiosAsync(int pageNo = 1)
         {
+            lastPageLoaded = false;
             // When offline, the radio network error is shown and GenreRadios is left as it is.
             if (!LibraryHelper.IsInternetAvailable())
             {
@@ -140,9 +146,13 @@ namespace Boom3D.RadioApp
             {
                 // The permalink comes from Instance.genre, so a genre must already be selected
                 // before this runs.
-                var radioGenreResult = await _radioServices.GetStationRadios(Instance.genre.Permalink, pageNo);
+                var requestedGenre = Instance.genre;
+                var radioGenreResult = await _radioServices.GetStationRadios(requestedGenre.Permalink, pageNo);
+                if (Instance.genre != requestedGenre)
+                    return;
                 if (radioGenreResult.IsSuccess && radioGenreResult.Value != null)
                 {
+                    lastPageLoaded = true;
                     // Overwritten by every successful page, so the latest response decides when
                     // scroll loading stops.
                     pagesCount = radioGenreResult.Value.Body.TotalPages;
@@ -243,14 +253,18 @@ namespace Boom3D.RadioApp
                 {
                     // Example: with page 2 shown and 5 pages in total, page 3 is loaded. At page 5
                     // of 5 nothing happens.
-                    if (currentlyDisplayedPage < pagesCount)
+                    if (currentlyDisplayedPage < pagesCount && !isPageLoading)
                     {
+                        isPageLoading = true;
                         IsRadioContentProgressVisible = true;
+                        var requestedGenre = Instance.genre;
                         await PopulateRadiosAsync(currentlyDisplayedPage + 1);
                         IsRadioContentProgressVisible = false;
-                        // The counter advances once the awaited load returns, whatever that load
-                        // added.
-                        currentlyDisplayedPage = currentlyDisplayedPage + 1;
+                        // The counter advances only when the awaited load received the page for
+                        // the same genre.
+                        if (lastPageLoaded && Instance.genre == requestedGenre)
+                            currentlyDisplayedPage = currentlyDisplayedPage + 1;
+                        isPageLoading = false;
                     }
                 }
             }
