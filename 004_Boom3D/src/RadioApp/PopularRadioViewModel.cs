@@ -28,6 +28,8 @@ namespace Boom3D.RadioApp
         private bool isRadioProgressVisible;
 
         private RadioHelper radioHelper;
+        private bool isLoadingNextPage;
+        private bool lastPageLoadSucceeded;
 
         #endregion
 
@@ -103,13 +105,22 @@ namespace Boom3D.RadioApp
                 {
                     // Example: with page 3 shown and pagesCount 4, page 4 is loaded. After that, 4
                     // < 4 stops further requests.
-                    if (currentlyDisplayedPage < pagesCount)
+                    if (currentlyDisplayedPage < pagesCount && !isLoadingNextPage)
                     {
+                        isLoadingNextPage = true;
                         IsRadioContentProgressVisible = true;
-                        await PopulateRadiosAsync(currentlyDisplayedPage + 1);
-                        IsRadioContentProgressVisible = false;
-                        // Advanced after the awaited load returns, whether or not rows were added.
-                        currentlyDisplayedPage = currentlyDisplayedPage + 1;
+                        try
+                        {
+                            await PopulateRadiosAsync(currentlyDisplayedPage + 1);
+                        }
+                        finally
+                        {
+                            IsRadioContentProgressVisible = false;
+                            isLoadingNextPage = false;
+                        }
+                        // Advanced after the awaited load returns, only when the page loaded.
+                        if (lastPageLoadSucceeded)
+                            currentlyDisplayedPage = currentlyDisplayedPage + 1;
                     }
                 }
             }
@@ -122,6 +133,7 @@ namespace Boom3D.RadioApp
         /// </summary>
         public async Task PopulateRadiosAsync(int pageNo = 1)
         {
+            lastPageLoadSucceeded = false;
             // When offline, the network error is shown and the list is left unchanged.
             if (!LibraryHelper.IsInternetAvailable())
             {
@@ -203,6 +215,7 @@ namespace Boom3D.RadioApp
                         // being enumerated.
                         this.PopularRadios.Add(rd);
                     }
+                    lastPageLoadSucceeded = true;
                 }
             }
             catch (Exception)
