@@ -69,6 +69,7 @@ namespace Boom3D.RadioApp
         /// Stays -1 until a page loads, so 1 &lt; -1 blocks scroll loading before then.
         /// </summary>
         internal int pagesCount = -1;
+        private bool isPageLoading;
 
         #endregion
         public ShowsOnAirRadioViewModel(RadioService radioServices)
@@ -101,14 +102,17 @@ namespace Boom3D.RadioApp
                 {
                     // Example: with page 1 shown and pagesCount 2, page 2 is loaded. Then 2 < 2
                     // stops any further request.
-                    if (currentlyDisplayedPage < pagesCount)
+                    if (currentlyDisplayedPage < pagesCount && !isPageLoading)
                     {
+                        isPageLoading = true;
                         IsRadioContentProgressVisible = true;
+                        int countBeforeLoad = ShowsOnAirRadios.Count;
                         await PopulateRadiosAsync(currentlyDisplayedPage + 1);
                         IsRadioContentProgressVisible = false;
-                        // Incremented after the awaited load returns, regardless of how many rows
-                        // it added.
-                        currentlyDisplayedPage = currentlyDisplayedPage + 1;
+                        // Incremented after the awaited load returns, only when it added rows.
+                        if (ShowsOnAirRadios.Count > countBeforeLoad)
+                            currentlyDisplayedPage = currentlyDisplayedPage + 1;
+                        isPageLoading = false;
                     }
                 }
             }
