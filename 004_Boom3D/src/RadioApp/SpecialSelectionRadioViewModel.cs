@@ -28,6 +28,8 @@ namespace Boom3D.RadioApp
         private bool isRadioProgressVisible;
         
         private RadioHelper radioHelper;
+        private bool isPageLoading;
+        private bool lastPageLoadSucceeded;
 
         #endregion
 
@@ -103,14 +105,23 @@ namespace Boom3D.RadioApp
                 {
                     // Example: with page 2 shown and pagesCount 3, page 3 is loaded. At 3 of 3
                     // nothing more is requested.
-                    if (currentlyDisplayedPage < pagesCount)
+                    if (currentlyDisplayedPage < pagesCount && !isPageLoading)
                     {
-                        IsRadioContentProgressVisible = true;
-                        await PopulateRadiosAsync(currentlyDisplayedPage + 1);
-                        IsRadioContentProgressVisible = false;
-                        // Advanced after the awaited load returns, even if that load added no
-                        // rows.
-                        currentlyDisplayedPage = currentlyDisplayedPage + 1;
+                        isPageLoading = true;
+                        try
+                        {
+                            IsRadioContentProgressVisible = true;
+                            await PopulateRadiosAsync(currentlyDisplayedPage + 1);
+                            IsRadioContentProgressVisible = false;
+                            // Advanced after the awaited load returns successfully, even if that
+                            // load added no rows.
+                            if (lastPageLoadSucceeded)
+                                currentlyDisplayedPage = currentlyDisplayedPage + 1;
+                        }
+                        finally
+                        {
+                            isPageLoading = false;
+                        }
                     }
                 }
             }
@@ -123,6 +134,7 @@ namespace Boom3D.RadioApp
         /// </summary>
         public async Task PopulateRadiosAsync(int pageNo = 1)
         {
+            lastPageLoadSucceeded = false;
             // When offline, the network error is shown and SpSelectionRadios is not changed.
             if (!LibraryHelper.IsInternetAvailable())
             {
@@ -204,6 +216,7 @@ namespace Boom3D.RadioApp
                         // Each page is appended after the ones already shown.
                         SpSelectionRadios.Add(rd);
                     }
+                    lastPageLoadSucceeded = true;
                 }
             }
             catch (Exception)
