@@ -67,19 +67,24 @@ namespace Boom3D.RadioApp
 
                 // A page loads only when the offset equals ScrollableHeight and more pages remain.
                 // pagesCount stays -1 until a response succeeds, which blocks paging until then.
-                if (e.VerticalOffset == scrollViewer.ScrollableHeight && currentlyDisplayedPage < pagesCount)
+                if (e.VerticalOffset == scrollViewer.ScrollableHeight && currentlyDisplayedPage < pagesCount && !isPageLoading)
                 {
+                    isPageLoading = true;
                     IsRadioContentProgressVisible = true;
 
                     await PopulateRadiosAsync(currentlyDisplayedPage + 1);
 
                     IsRadioContentProgressVisible = false;
-                    currentlyDisplayedPage++;
+                    if (lastPageLoadSucceeded)
+                        currentlyDisplayedPage++;
+                    isPageLoading = false;
                 }
             }
         }
 
         int currentlyDisplayedPage = -1;
+        private bool isPageLoading;
+        private bool lastPageLoadSucceeded;
         internal int pagesCount = -1;
 
         /// <summary>
@@ -88,6 +93,7 @@ namespace Boom3D.RadioApp
         /// </summary>
         public async Task PopulateRadiosAsync(int pageNo = 1)
         {
+            lastPageLoadSucceeded = false;
             if (!LibraryHelper.IsInternetAvailable())
             {
                 LibraryContainer.Instance.RadioNetworkErrorVisibility = Visibility.Visible;
@@ -161,6 +167,7 @@ namespace Boom3D.RadioApp
                         rd.FavouriteStatus = radioHelper.FavouritesRadios.Any(p => p.Permalink == rd.Permalink) ? true : false;
                         SpotlightRadios.Add(rd);
                     }
+                    lastPageLoadSucceeded = true;
                 }
             }
             catch (Exception)
