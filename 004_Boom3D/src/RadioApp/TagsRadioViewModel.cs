@@ -53,6 +53,7 @@ namespace Boom3D.RadioApp
         /// Stays -1 until a tag is picked, when OnSelectedTagItemChanged sets it to 1.
         /// </summary>
         public int currentlyDisplayedPage = -1;
+        private bool isPageLoading;
         public TagsRadioViewModel(RadioService radioServices)
         {
             radioHelper = ServiceProvider.Get<RadioHelper>();
@@ -75,9 +76,12 @@ namespace Boom3D.RadioApp
                 // The tag is read through dynamic binding from the searchName member of the item
                 // stored on Instance. If no item is selected or it lacks that member, the binder
                 // throws, the catch below swallows it and nothing loads.
+                object requestedItem = Instance.mySelectedItem;
                 string searchName = (string)((dynamic)Instance.mySelectedItem).searchName;
 
                 var response = await _radioServices.GetTagRadios(searchName, pageNo);
+                if (!ReferenceEquals(requestedItem, Instance.mySelectedItem))
+                    return;
                 if (response.IsSuccess && response.Value != null)
                 {
                     pagesCount = response.Value.Body.TotalPages;
@@ -156,14 +160,19 @@ namespace Boom3D.RadioApp
 
                 // A page loads only when the offset equals ScrollableHeight and more pages remain.
                 // pagesCount is -1 until the first successful response.
-                if (e.VerticalOffset == scrollViewer.ScrollableHeight && currentlyDisplayedPage < pagesCount)
+                if (e.VerticalOffset == scrollViewer.ScrollableHeight && currentlyDisplayedPage < pagesCount && !isPageLoading)
                 {
+                    isPageLoading = true;
                     IsRadioContentProgressVisible = true;
+                    int countBeforeLoad = tagRadios.Count;
 
                     await PopulateRadiosAsync(currentlyDisplayedPage + 1);
 
                     IsRadioContentProgressVisible = false;
-                    currentlyDisplayedPage++;
+                    // Advanced only when the page added stations.
+                    if (tagRadios.Count > countBeforeLoad)
+                        currentlyDisplayedPage++;
+                    isPageLoading = false;
                 }
             }
         }
