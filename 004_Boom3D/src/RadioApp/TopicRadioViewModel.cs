@@ -27,6 +27,8 @@ namespace Boom3D.RadioApp
         /// paging does nothing until a topic or genre is chosen.
         /// </summary>
         internal int pagesCount = -1;
+        private bool isPageLoading;
+        private int loadGeneration;
         public ICommand HideMusicTopicCommand { get; set; }
         public ObservableCollection<TopicContent> TopicCollection { get; set; }
         public ICommand TopicContentsListviewScrollCommand { get; private set; }
@@ -109,9 +111,12 @@ namespace Boom3D.RadioApp
                 LibraryContainer.Instance.RadioNetworkErrorVisibility = System.Windows.Visibility.Visible;
                 return;
             }
+            int generation = loadGeneration;
             try
             {
                 var root = await _radioServices.GetStationRadios(permalink, pageNo);
+                if (generation != loadGeneration)
+                    return;
                 if (root.IsSuccess && root.Value != null)
                 {
                     pagesCount = root.Value.Body.TotalPages;
@@ -194,14 +199,25 @@ namespace Boom3D.RadioApp
                     var scroll = LibraryHelper.GetScroll(TopicRadioView.Instance.topicContentsListview);
                     // Loads only when the offset exactly equals the scrollable height, meaning the
                     // list is at its very bottom.
-                    if (scroll != null && e.VerticalOffset == scroll.ScrollableHeight && currentlyDisplayedPage < pagesCount)
+                    if (scroll != null && e.VerticalOffset == scroll.ScrollableHeight && currentlyDisplayedPage < pagesCount && !isPageLoading)
                     {
-                        IsRadioContentProgressVisible = true;
-                        await PopulateRadiosAsync(mySelectedItem.Permalink, currentlyDisplayedPage + 1);
-                        IsRadioContentProgressVisible = false;
-                        // Advances after the awaited load returns, whether or not that load added
-                        // any stations.
-                        currentlyDisplayedPage = currentlyDisplayedPage + 1;
+                        isPageLoading = true;
+                        int generation = loadGeneration;
+                        int countBeforeLoad = TopicRadios.Count;
+                        try
+                        {
+                            IsRadioContentProgressVisible = true;
+                            await PopulateRadiosAsync(mySelectedItem.Permalink, currentlyDisplayedPage + 1);
+                            IsRadioContentProgressVisible = false;
+                            // Advances after the awaited load returns, only when that load added
+                            // stations and no other topic or genre was chosen meanwhile.
+                            if (generation == loadGeneration && TopicRadios.Count > countBeforeLoad)
+                                currentlyDisplayedPage = currentlyDisplayedPage + 1;
+                        }
+                        finally
+                        {
+                            isPageLoading = false;
+                        }
                     }
                 }
             }
@@ -210,6 +226,7 @@ namespace Boom3D.RadioApp
         void HideMusicTopic(object obj)
         {
             IsMusicGridVisible = false;
+            _selectedTopicItem = null;
             TopicRadioView.Instance.TopicListview.SelectedIndex = -1;
         }
 
@@ -314,6 +331,7 @@ namespace Boom3D.RadioApp
         {
             Instance.currentlyDisplayedPage = 1;
             // Cleared before loading because PopulateRadiosAsync only appends.
+            loadGeneration++;
             TopicRadios.Clear();
             GenreContent temp = (GenreContent)newValue;
             Instance.mySelectedItem = temp;
@@ -372,6 +390,7 @@ namespace Boom3D.RadioApp
                 IsMusicGridVisible = false;
             
             SelectedTopic = Instance.mySelectedItem.Name;
+            loadGeneration++;
             TopicRadios.Clear();
             // The Music topic still loads its own stations below the genre grid.
             await PopulateRadiosAsync(mySelectedItem.Permalink, 1);
