@@ -32,6 +32,7 @@ namespace Boom3D.Views
         internal static MainPage Instance;
 
         private bool IsAllowedToChange;
+        private bool isResettingWaveSlider;
         private bool VIEW_TEXT_FLAG;
         readonly IAnalytics _analyticsLogger;
         private readonly AudioEffectController audioEffectController;
@@ -305,7 +306,7 @@ namespace Boom3D.Views
         {
             // Only changes made while the pointer is over the slider are handled. A value set from
             // code while the pointer is elsewhere, such as a reset to 0, skips this work.
-            if (DynamicWaveSlider.IsMouseOver)
+            if (DynamicWaveSlider.IsMouseOver && !isResettingWaveSlider)
             {
                 bool isLimitPromptShown = false;
                 if (Equalizers.IsChanging())
@@ -351,7 +352,15 @@ namespace Boom3D.Views
                         }
                         // An expired licence cannot reshape the curve: the slider goes back to its
                         // previous value after the prompt.
-                        DynamicWaveSlider.SliderValue = e.OldValue;
+                        isResettingWaveSlider = true;
+                        try
+                        {
+                            DynamicWaveSlider.SliderValue = e.OldValue;
+                        }
+                        finally
+                        {
+                            isResettingWaveSlider = false;
+                        }
                     }
                 }
 
