@@ -164,6 +164,7 @@ namespace Boom3D.Views.OnBoardViews
             StartBooming.Visibility = Visibility.Hidden;
             SkipReplayButton.Content = Loc.LocStrings.SkipIntroText;
             VideoPlayer.Source = new Uri(Path.Combine(ServiceProvider.AppDir, "Media", "Boom3D.mp4"));
+            VideoPlayer.Position = TimeSpan.Zero;
             VideoTimer.Start();
             VideoPlayer.Play();
             // Removing before adding leaves exactly one handler attached on first play and on
