@@ -244,12 +244,12 @@ namespace Boom3D.RadioApp
             // Nothing is requested until at least one page has filled the list.
             if (GenreRadios.Count != 0)
             {
-                var FavouriteScrollbar = LibraryHelper.GetScroll(MusicGenreRadioView.Instance.GenreContentsListview);
-                if (FavouriteScrollbar == null)
+                var scrollViewer = LibraryHelper.GetScroll(MusicGenreRadioView.Instance.GenreContentsListview);
+                if (scrollViewer == null)
                     return;
                 // The next page is requested only when the offset equals the scrollable height
                 // exactly, that is, when scrolled fully to the bottom.
-                if (s.VerticalOffset == FavouriteScrollbar.ScrollableHeight)
+                if (s.VerticalOffset == scrollViewer.ScrollableHeight)
                 {
                     // Example: with page 2 shown and 5 pages in total, page 3 is loaded. At page 5
                     // of 5 nothing happens.

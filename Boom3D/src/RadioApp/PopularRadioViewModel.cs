@@ -97,11 +97,11 @@ namespace Boom3D.RadioApp
             // Scroll events are ignored until the first page has filled the list.
             if (PopularRadios.Count != 0)
             {
-                var FavouriteScrollbar = LibraryHelper.GetScroll(PopularRadioView.Instance.MasterListview);
-                if (FavouriteScrollbar == null)
+                var scrollViewer = LibraryHelper.GetScroll(PopularRadioView.Instance.MasterListview);
+                if (scrollViewer == null)
                     return;
                 // Loads only when scrolled exactly to the bottom of the list's scroll viewer.
-                if (s.VerticalOffset == FavouriteScrollbar.ScrollableHeight)
+                if (s.VerticalOffset == scrollViewer.ScrollableHeight)
                 {
                     // Example: with page 3 shown and pagesCount 4, page 4 is loaded. After that, 4
                     // < 4 stops further requests.

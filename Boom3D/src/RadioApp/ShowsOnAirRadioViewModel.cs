@@ -93,12 +93,12 @@ namespace Boom3D.RadioApp
             // arrives.
             if (ShowsOnAirRadios.Count != 0)
             {
-                var FavouriteScrollbar = LibraryHelper.GetScroll(ShowsOnAirRadioView.Instance.MasterListview);
-                if (FavouriteScrollbar == null)
+                var scrollViewer = LibraryHelper.GetScroll(ShowsOnAirRadioView.Instance.MasterListview);
+                if (scrollViewer == null)
                     return;
                 // The offset must equal the scrollable height exactly, meaning the list is
                 // scrolled fully to the bottom.
-                if (s.VerticalOffset == FavouriteScrollbar.ScrollableHeight)
+                if (s.VerticalOffset == scrollViewer.ScrollableHeight)
                 {
                     // Example: with page 1 shown and pagesCount 2, page 2 is loaded. Then 2 < 2
                     // stops any further request.

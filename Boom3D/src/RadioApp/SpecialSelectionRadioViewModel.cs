@@ -96,12 +96,12 @@ namespace Boom3D.RadioApp
             // Scroll events are ignored while the list is still empty.
             if (SpSelectionRadios.Count != 0)
             {
-                var FavouriteScrollbar = LibraryHelper.GetScroll(SpecialSelectionRadioView.Instance.MasterListview);
-                if (FavouriteScrollbar == null)
+                var scrollViewer = LibraryHelper.GetScroll(SpecialSelectionRadioView.Instance.MasterListview);
+                if (scrollViewer == null)
                     return;
                 // Loads only when the vertical offset exactly equals the scrollable height, at the
                 // very bottom of the list.
-                if (s.VerticalOffset == FavouriteScrollbar.ScrollableHeight)
+                if (s.VerticalOffset == scrollViewer.ScrollableHeight)
                 {
                     // Example: with page 2 shown and pagesCount 3, page 3 is loaded. At 3 of 3
                     // nothing more is requested.
