@@ -365,7 +365,7 @@ namespace Boom3D.Helpers
                     var musicProperties = await storeFile.Properties.GetMusicPropertiesAsync();
                     var duration = musicProperties.Duration;
 
-                    PlaylistModel iPod_file = new PlaylistModel
+                    PlaylistModel fileModel = new PlaylistModel
                     {
                         Title = string.IsNullOrEmpty(musicProperties.Title) ? new FileInfo(fileName).Name : musicProperties.Title,
                         Artist = string.IsNullOrEmpty(musicProperties.Artist) ? LocStrings.UnknownArtistText : musicProperties.Artist,
@@ -384,7 +384,7 @@ namespace Boom3D.Helpers
                     // This is assigned before the duration check on purpose. A zero-length file
                     // then comes back with its tags filled in as well as the CorruptFileException
                     // code.
-                    playlistModel = iPod_file;
+                    playlistModel = fileModel;
 
                     // A zero duration is treated as an unplayable file.
                     if (duration.TotalSeconds == 0)

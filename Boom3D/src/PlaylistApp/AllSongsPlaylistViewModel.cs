@@ -142,42 +142,42 @@ namespace Boom3D.PlaylistApp
         /// </summary>
         public static List<PlaylistModel> OrderPlaylist(ObservableCollection<PlaylistModel> boomPlaylist)
         {
-            IEnumerable<PlaylistModel> temntaryAllSongsPlaylist;
+            IEnumerable<PlaylistModel> orderedPlaylist;
 
             switch ((OrderBy)Foundation.Core.Settings.Default.Playlist.SortPlaylistSelectedIndex)
             {
                 case OrderBy.Album:
                     {
-                        temntaryAllSongsPlaylist = boomPlaylist.OrderBy(p => p.Album);
+                        orderedPlaylist = boomPlaylist.OrderBy(p => p.Album);
                     }
                     break;
                 case OrderBy.Title:
                     {
-                        temntaryAllSongsPlaylist = boomPlaylist.OrderBy(p => p.Title);
+                        orderedPlaylist = boomPlaylist.OrderBy(p => p.Title);
                     }
                     break;
                 case OrderBy.Artist:
                     {
-                        temntaryAllSongsPlaylist = boomPlaylist.OrderBy(p => p.Artist);
+                        orderedPlaylist = boomPlaylist.OrderBy(p => p.Artist);
                     }
                     break;
                 case OrderBy.Time:
                     {
-                        temntaryAllSongsPlaylist = boomPlaylist.OrderByDescending(p => p.Time);
+                        orderedPlaylist = boomPlaylist.OrderByDescending(p => p.Time);
                     }
                     break;
                 case OrderBy.AddedTime:
                     {
-                        temntaryAllSongsPlaylist = boomPlaylist.OrderByDescending(p => p.AddedTime);
+                        orderedPlaylist = boomPlaylist.OrderByDescending(p => p.AddedTime);
                     }
                     break;
                 default:
                     {
-                        temntaryAllSongsPlaylist = boomPlaylist.OrderBy(p => p.Title);
+                        orderedPlaylist = boomPlaylist.OrderBy(p => p.Title);
                     }
                     break;
             }
-            return temntaryAllSongsPlaylist.ToList();
+            return orderedPlaylist.ToList();
         }
         public async void AddFiles(string[] FileNames)
         {
