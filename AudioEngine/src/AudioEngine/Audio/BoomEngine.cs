@@ -28,7 +28,7 @@ public static class BoomEngine
         float[] gains);
 
     [DllImport("BoomEngine.dll", EntryPoint = "CreateAudioProcessor", CallingConvention = CallingConvention.Cdecl)]
-    public static extern int CreateAudioProcessor([MarshalAs(UnmanagedType.IUnknown)] out IAudioProcessor interfacePointer);
+    public static extern int CreateAudioProcessor([MarshalAs(UnmanagedType.IUnknown)] out IAudioProcessor.IProcessor interfacePointer);
 }
 
 public enum EqualizerType
