@@ -21,10 +21,10 @@ namespace Boom3D.Helpers
         {
            // base on the timer own fire event
             var ownerTimer = (DispatcherTimer) sender!;
+            // stop the timer first, so an action that shows a modal dialog or throws runs only once
+            ownerTimer.Stop();
             // Invoke the passed action above in ExecuteWithDelay which will be untouch after firing
             ((Action)ownerTimer.Tag)();
-            // stop the timer
-            ownerTimer.Stop();
         }
 
 
