@@ -89,12 +89,10 @@ namespace Boom3D
            }
             else
             {
-                // Raised before ServerResponse changes, so handlers still see the previous
-                // message.
-                ResponseReceived?.Invoke(false);
                 // Only error code 1004 maps to the wrong-password text; every other error shows
-                // the generic message.
+                // the generic message. It is set before ResponseReceived is raised, as above.
                 ServerResponse = (result.Error.Code == 1004) ? LocStrings.Incorrect_Password_Entered : LocStrings.NullResponseErrorMessage;
+                ResponseReceived?.Invoke(false);
             }
         }
     }

@@ -4,6 +4,7 @@ using Boom3D.Store;
 using Boom3D.Store.Models;
 using Foundation.AccountApi;
 using Foundation.Api.MicrosoftStore;
+using Foundation.Common;
 using Foundation.Core;
 using Foundation.Core.Services;
 using Xunit;
@@ -58,9 +59,14 @@ public class AccountTests
         await _users.SignUpAsync(email, "s3cret!", "Listener", "");
 
         var login = await _users.LoginAsync(email, "guess");
+        var page = new LoginPageViewModel(new NoRegistryStore(), new ServiceLogin(_users), null) { Email = email, Password = "guess" };
+        string shown = null;
+        page.ResponseReceived += _ => shown = page.ServerResponse;
+        await page.LoginCommand.ExecuteAsync(null);
 
         Assert.False(login.IsSuccess);
         Assert.Equal(1004, login.Error.Code);
+        Assert.Equal(Loc.LocStrings.Incorrect_Password_Entered, shown);
     }
 
     [Fact]
@@ -166,6 +172,29 @@ public class AccountTests
         public void OnLoad(IBinder binder) => binder.Bind<IStore, NoRegistryStore>(true);
 
         public void Dispose() { }
+    }
+
+    /// <summary>
+    /// The login call of the program's UserAccount, whose licence lives in the registry.
+    /// </summary>
+    sealed class ServiceLogin(UserService users) : IUserAccount
+    {
+        public async Task<Result> Login(string email, string password) => await users.LoginAsync(email, password);
+        public LicenseInfo License => null;
+        public IUser User => null;
+        public event Action LoginSuccess { add { } remove { } }
+        public Task<EmailStatus> CheckAccount(string email) => throw new NotSupportedException();
+        public Task<Result> SignUp(string email, string password, string name) => throw new NotSupportedException();
+        public Task<Result> ForgotPassword(string email) => throw new NotSupportedException();
+        public Task<Result> ResendVerificationEmail(string email) => throw new NotSupportedException();
+        public Task<Result> FacebookLogin() => throw new NotSupportedException();
+        public Task<Result> GoogleLogin(Google.Apis.Auth.OAuth2.UserCredential userCredential) => throw new NotSupportedException();
+        public Task<Result> Logout() => throw new NotSupportedException();
+        public Task<PurchaseState> GetPurchaseState() => throw new NotSupportedException();
+        public Task<bool> UpdateUserAsync() => throw new NotSupportedException();
+        public Task<RegisterKeyStatus> RegisterKey(string email, string key) => throw new NotSupportedException();
+        public Task<T> AquireTrial<T>(string email = "", string key = "") => throw new NotSupportedException();
+        public Task<T> GetTrialStatus<T>(string emailId = "", string key = "") => throw new NotSupportedException();
     }
 
     sealed class NoRegistryStore : IStore
