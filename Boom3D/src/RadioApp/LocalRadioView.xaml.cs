@@ -22,9 +22,10 @@ namespace Boom3D.RadioApp
 
         private async void Init ()
         {
-            // Cleared first so old stations never mix with the fetched ones. The indicator is
-            // hidden only after the fetch finishes.
+            // Cleared first so old stations never mix with the fetched ones, and the page counter
+            // starts again at 1. The indicator is hidden only after the fetch finishes.
             LocalRadioViewModel.Instance.LocalRadios.Clear();
+            LocalRadioViewModel.Instance.currentlyDisplayedPage = 1;
             LocalRadioViewModel.Instance.IsRadioProgressVisible = true;
             await LocalRadioViewModel.Instance.PopulateRadiosAsync(RadioCategory.Popular);
             LocalRadioViewModel.Instance.IsRadioProgressVisible = false;

@@ -22,7 +22,7 @@ namespace Boom3D.RadioApp
         /// The constructor sets this to 1. Together with pagesCount, which is -1 until the first
         /// response, it gates scroll paging.
         /// </summary>
-        private int currentlyDisplayedPage = -1;
+        internal int currentlyDisplayedPage = -1;
         internal int pagesCount = -1;
         private bool isLoadingPage = false;
 

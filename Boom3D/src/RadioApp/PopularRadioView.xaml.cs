@@ -22,9 +22,10 @@ namespace Boom3D.RadioApp
 
         private async void Init ()
         {
-            // Cleared first so old stations never mix with the fetched ones. The indicator is
-            // hidden only after the fetch finishes.
+            // Cleared first so old stations never mix with the fetched ones, and the page counter
+            // starts again at 1. The indicator is hidden only after the fetch finishes.
             PopularRadioViewModel.Instance.PopularRadios.Clear();
+            PopularRadioViewModel.Instance.currentlyDisplayedPage = 1;
             PopularRadioViewModel.Instance.IsRadioProgressVisible = true;
             await PopularRadioViewModel.Instance.PopulateRadiosAsync(RadioCategory.Popular);
             PopularRadioViewModel.Instance.IsRadioProgressVisible = false;

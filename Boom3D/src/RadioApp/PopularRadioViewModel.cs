@@ -67,7 +67,7 @@ namespace Boom3D.RadioApp
         /// Last page appended to PopularRadios. The constructor sets it to 1 because the first load
         /// is page 1.
         /// </summary>
-        private int currentlyDisplayedPage = -1;
+        internal int currentlyDisplayedPage = -1;
 
         /// <summary>
         /// Stays -1 until a page loads, which keeps the scroll handler from requesting page 2 too

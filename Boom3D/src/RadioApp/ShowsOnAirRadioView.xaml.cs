@@ -22,9 +22,10 @@ namespace Boom3D.RadioApp
 
         private async void InitAsync ()
         {
-            // Cleared first so old shows never mix with the fetched ones. The indicator is hidden
-            // only after the fetch finishes.
+            // Cleared first so old shows never mix with the fetched ones, and the page counter
+            // starts again at 1. The indicator is hidden only after the fetch finishes.
             ShowsOnAirRadioViewModel.Instance.ShowsOnAirRadios.Clear();
+            ShowsOnAirRadioViewModel.Instance.currentlyDisplayedPage = 1;
             ShowsOnAirRadioViewModel.Instance.IsRadioProgressVisible = true;
             await ShowsOnAirRadioViewModel.Instance.PopulateRadiosAsync(RadioCategory.Popular);
             ShowsOnAirRadioViewModel.Instance.IsRadioProgressVisible = false;

@@ -64,7 +64,7 @@ namespace Boom3D.RadioApp
         /// <summary>
         /// Last page appended to ShowsOnAirRadios. It starts at 1 because the first load is page 1.
         /// </summary>
-        private int currentlyDisplayedPage = -1;
+        internal int currentlyDisplayedPage = -1;
         /// <summary>
         /// Stays -1 until a page loads, so 1 &lt; -1 blocks scroll loading before then.
         /// </summary>

@@ -22,9 +22,10 @@ namespace Boom3D.RadioApp
 
         private async void InitAsync ()
         {
-            // Cleared first so old picks never mix with the fetched ones. The indicator is hidden
-            // only after the fetch finishes.
+            // Cleared first so old picks never mix with the fetched ones, and the page counter
+            // starts again at 1. The indicator is hidden only after the fetch finishes.
             SpecialSelectionRadioViewModel.Instance.SpSelectionRadios.Clear();
+            SpecialSelectionRadioViewModel.Instance.currentlyDisplayedPage = 1;
             SpecialSelectionRadioViewModel.Instance.IsRadioProgressVisible = true;
             await SpecialSelectionRadioViewModel.Instance.PopulateRadiosAsync(RadioCategory.Popular);
             SpecialSelectionRadioViewModel.Instance.IsRadioProgressVisible = false;

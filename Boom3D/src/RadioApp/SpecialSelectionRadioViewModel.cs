@@ -67,7 +67,7 @@ namespace Boom3D.RadioApp
         /// Last page appended to SpSelectionRadios. The constructor sets it to 1, the page of the
         /// first load.
         /// </summary>
-        private int currentlyDisplayedPage = -1;
+        internal int currentlyDisplayedPage = -1;
         /// <summary>
         /// Stays -1 until the first successful load, so the scroll handler cannot request page 2
         /// before page 1 has arrived.

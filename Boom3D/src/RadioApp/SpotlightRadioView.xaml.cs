@@ -22,9 +22,10 @@ namespace Boom3D.RadioApp
 
         private async void InitAsync ()
         {
-            // Cleared first so old stations never mix with the fetched ones. The indicator is
-            // hidden only after the fetch finishes.
+            // Cleared first so old stations never mix with the fetched ones, and the page counter
+            // starts again at 1. The indicator is hidden only after the fetch finishes.
             SpotlightRadioViewModel.Instance.SpotlightRadios.Clear();
+            SpotlightRadioViewModel.Instance.currentlyDisplayedPage = 1;
             SpotlightRadioViewModel.Instance.IsRadioProgressVisible = true;
             await SpotlightRadioViewModel.Instance.PopulateRadiosAsync(RadioCategory.Popular);
             SpotlightRadioViewModel.Instance.IsRadioProgressVisible = false;

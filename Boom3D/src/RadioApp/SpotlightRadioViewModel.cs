@@ -82,7 +82,7 @@ namespace Boom3D.RadioApp
             }
         }
 
-        int currentlyDisplayedPage = -1;
+        internal int currentlyDisplayedPage = -1;
         private bool isPageLoading;
         private bool lastPageLoadSucceeded;
         internal int pagesCount = -1;
